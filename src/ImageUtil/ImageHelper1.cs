@@ -1,0 +1,740 @@
+using System;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Windows.Forms;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
+using System.Threading.Tasks;
+
+namespace e_inkAPP
+{
+    public class ImageHelper1
+    {
+
+        /// <summary>
+        /// 参考图片大小计算最合适字体大小(居中显示)
+        /// </summary>
+        public static Font AutoFont(int imgWidth, int imgHeight, string fontName, string text,
+            int fontMaxWidth, StringFormat stringFormat, TextFormatFlags textFormatFlags)
+        {
+            using (Bitmap bmp = new Bitmap(imgWidth, imgHeight))
+            using (Graphics graphics = Graphics.FromImage(bmp))
+            {
+                float fontSize = 1; //字体大小
+                Font myfont = new Font(fontName, fontSize, GraphicsUnit.Pixel);
+                //test draw image size
+                if (string.IsNullOrEmpty(text) == false)
+                {
+                    //根据字体及内容得出单行字体需要宽高度
+                    SizeF textSize = graphics.MeasureString(text, myfont, fontMaxWidth, stringFormat);
+                    Console.Write("初次取得字符大小wh：{0}，{1}   ", textSize.Width, textSize.Height);
+                    //计算比例，实高度/单行字体高度 ， 实际宽度/单行字体宽度
+                    //其中最小比例为最合适，整体乘以这个比例，得出最合适字体大小
+                    float hpercent = imgHeight / textSize.Height;
+                    float wpercent = imgWidth / textSize.Width;
+                    float percent = Math.Min(hpercent, wpercent);
+                    Console.WriteLine("最终选择比例：{0}", percent);
+                    fontSize *= percent;
+                    myfont = new Font(fontName, fontSize, GraphicsUnit.Pixel);
+                }
+                return myfont;
+            }
+        }
+
+        /// <summary>
+        /// 参考图片大小计算最合适字体大小(居左显示)
+        /// </summary>
+        public static Font AutoFontLeft(int imgWidth, int imgHeight, string fontName, string text,
+            int fontMaxWidth, StringFormat stringFormat1, TextFormatFlags textFormatFlags1)
+        {
+            using (Bitmap bmp = new Bitmap(imgWidth, imgHeight))
+            using (Graphics graphics = Graphics.FromImage(bmp))
+            {
+                float fontSize = 1; //字体大小
+                Font myfont = new Font(fontName, fontSize, GraphicsUnit.Pixel);
+                //test draw image size
+                if (string.IsNullOrEmpty(text) == false)
+                {
+                    //根据字体及内容得出单行字体需要宽高度
+                    SizeF textSize = graphics.MeasureString(text, myfont, fontMaxWidth, stringFormat1);
+                    Console.Write("初次取得字符大小wh：{0}，{1}   ", textSize.Width, textSize.Height);
+                    //计算比例，实高度/单行字体高度 ， 实际宽度/单行字体宽度
+                    //其中最小比例为最合适，整体乘以这个比例，得出最合适字体大小
+                    float hpercent = imgHeight / textSize.Height;
+                    float wpercent = imgWidth / textSize.Width;
+                    float percent = Math.Min(hpercent, wpercent);
+                    Console.WriteLine("最终选择比例：{0}", percent);
+                    fontSize *= percent;
+                    myfont = new Font(fontName, fontSize, GraphicsUnit.Pixel);
+                }
+                return myfont;
+            }
+        }
+
+        /// <summary>
+        /// 参考图片大小计算最合适字体大小(居右显示)
+        /// </summary>
+        public static Font AutoFontRight(int imgWidth, int imgHeight, string fontName, string text,
+            int fontMaxWidth, StringFormat stringFormat1, TextFormatFlags textFormatFlags1)
+        {
+            using (Bitmap bmp = new Bitmap(imgWidth, imgHeight))
+            using (Graphics graphics = Graphics.FromImage(bmp))
+            {
+                float fontSize = 1; //字体大小
+                Font myfont = new Font(fontName, fontSize, GraphicsUnit.Pixel);
+                //test draw image size
+                if (string.IsNullOrEmpty(text) == false)
+                {
+                    //根据字体及内容得出单行字体需要宽高度
+                    SizeF textSize = graphics.MeasureString(text, myfont, fontMaxWidth, stringFormat1);
+                    Console.Write("初次取得字符大小wh：{0}，{1}   ", textSize.Width, textSize.Height);
+                    //计算比例，实高度/单行字体高度 ， 实际宽度/单行字体宽度
+                    //其中最小比例为最合适，整体乘以这个比例，得出最合适字体大小
+                    float hpercent = imgHeight / textSize.Height;
+                    float wpercent = imgWidth / textSize.Width;
+                    float percent = Math.Min(hpercent, wpercent);
+                    Console.WriteLine("最终选择比例：{0}", percent);
+                    fontSize *= percent;
+                    myfont = new Font(fontName, fontSize, GraphicsUnit.Pixel);
+                }
+                return myfont;
+            }
+        }
+
+        /// <summary>
+        /// 源图色彩空间转换
+        /// </summary>
+        /// <param name="ima">待转换图片</param>
+        /// <param name="BR">0-255 黑/红 分界灰度值</param>
+        /// <param name="RW">0-255 红/白 分界灰度值</param>
+        /// <returns></returns>
+        public static Bitmap ColorToRWB(BitmapImage ima, double BR, double RW)
+        {
+            int BIndex = 0;
+            int GIndex = 0;
+            int RIndex = 0;
+            //获取图像参数
+            int width = ima.PixelWidth;//图片的宽度
+            int height = ima.PixelHeight;//图片的高度
+            System.Windows.Media.PixelFormat PF = ima.Format;
+            int stride = height * PF.BitsPerPixel / 8;//获取图片的差值（stride值）
+            byte[] Bpixels = new byte[(width * stride) / (32 / 8)];
+            byte[] Gpixels = new byte[(width * stride) / (32 / 8)];
+            byte[] Rpixels = new byte[(width * stride) / (32 / 8)];
+            //将bgra的值转换成rgb值
+            WriteableBitmap _ima = new WriteableBitmap(ima.PixelWidth, ima.PixelHeight, ima.DpiX, ima.DpiY, ima.Format, ima.Palette);
+            //重新将数据已数组的形式写入，通道选择出错可能导致格式等问题，故另起
+            int _width = _ima.PixelWidth;//图片的宽度
+            int _height = _ima.PixelHeight;//图片的高度
+            double _dpix = _ima.DpiX;
+            double _dpiy = _ima.DpiY;
+            BitmapPalette _pal = _ima.Palette;
+            int _istride = _ima.PixelWidth * _ima.Format.BitsPerPixel / 8;
+            byte[] _pixels = new byte[ima.PixelHeight * _istride];
+            ima.CopyPixels(_pixels, _istride, 0);
+            for (int i = 0; i < _pixels.Length; i++)
+            {
+                switch (i % 4)
+                {
+                    case 0:
+                        Rpixels[BIndex] = _pixels[i];
+                        BIndex++;
+                        break;
+                    case 1:
+                        Gpixels[GIndex] = _pixels[i];
+                        GIndex++;
+                        break;
+                    case 2:
+                        Bpixels[RIndex] = _pixels[i];
+                        RIndex++;
+                        break;
+                }
+            }
+
+            byte[] W = new byte[Rpixels.Length];
+            int ww = ima.PixelWidth;
+            int hh = ima.PixelHeight;
+            //生成三色图像
+            Bitmap imgTemp = new Bitmap(ww, hh, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
+            for (int i = 0; i < Rpixels.Length; i++)
+            {
+                W[i] = (byte)(Bpixels[i] * 0.299 + Gpixels[i] * 0.587 + Rpixels[i] * 0.114);
+                int x = i % ww;
+                int y = i / ww;
+                //色彩映射
+                if (W[i] <= BR)
+                {
+                    imgTemp.SetPixel(x, y, System.Drawing.Color.Black);
+                }
+                else if (W[i] > BR && W[i] < RW)
+                {
+                    imgTemp.SetPixel(x, y, System.Drawing.Color.Red);
+                }
+                else if (W[i] >= RW)
+                {
+                    imgTemp.SetPixel(x, y, System.Drawing.Color.White);
+                }
+            }
+            Console.WriteLine("");
+
+
+            return imgTemp;
+        }
+
+        /// <summary>
+        /// Bitmap输出到屏幕，8像素为一单位
+        /// bool isRed true表示输出导出屏幕显示的红色；false表示导出黑色，红色都要转为白底黑字
+        /// </summary>
+        /// <param name="bitMap">待输出图片</param>
+        /// <param name="isRed">是否输出红色</param>
+        public static byte[] GetE_LinkModulo(Bitmap bitMap, bool isRed)
+        {
+            byte[] returnValue = new byte[15008];
+            byte value = 0;
+            int index = 0;
+            int bitMap_width = bitMap.Width;
+            int bitMap_height = bitMap.Height;
+            Console.WriteLine("载入图片尺寸w*h {0},{1}", bitMap_width, bitMap_height);
+            for (int i = 0; i < bitMap_height; i++)
+            {
+                for (int j = 0; j < bitMap_width; j++)
+                {
+                    System.Drawing.Color color = bitMap.GetPixel(j, i);
+                    int temp = 0;
+                    if (isRed)
+                    {
+                        if (color.B == 0 && color.G == 0 && color.R == 255) { temp = 1; }
+                    }
+                    else
+                    {
+                        if (color.B == 255 && color.G == 255 && color.R == 255) { temp = 1; }
+                    }
+                    int key = 7 - j % 8;
+                    temp <<= key;
+                    value = (byte)(value | temp);
+                    if (j % 8 == 7)
+                    {
+                        returnValue[index] = value;
+                        value = 0;
+                        index++;
+                    }
+                }
+            }
+            return returnValue;
+        }
+
+        /// <summary>
+        /// 图片转字节(成可用的图片文件)
+        /// </summary>
+        /// <param name="imagepath">硬盘源</param>
+        /// <returns></returns>
+        public static byte[] ToByteArray(string imagepath)
+        {
+            FileStream fsImage = new FileStream(imagepath, FileMode.Open);
+            byte[] imgbyte = new byte[fsImage.Length];
+            fsImage.Read(imgbyte, 0, imgbyte.Length);
+            fsImage.Close();
+            return imgbyte;
+        }
+
+
+        /// <summary>
+        /// 图片转字节
+        /// </summary>
+        /// <param name="Bitmap"></param>
+        /// <returns></returns>
+        public static byte[] ToByteArray(System.Drawing.Bitmap Bitmap, System.Drawing.Imaging.ImageFormat imageFormat)
+        {
+            byte[] bTemp = null;
+            try
+            {
+                using (MemoryStream ms = new MemoryStream())
+                {
+                    Bitmap.Save(ms, imageFormat);
+                    bTemp = new byte[ms.Length];
+                    bTemp = ms.ToArray();
+                }
+
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(ex);
+            }
+            return bTemp;
+        }
+
+        /// <summary>
+        /// 图片转字节
+        /// </summary>
+        /// <param name="bmp"></param>
+        /// <returns></returns>
+        public static byte[] ToByteArray(System.Windows.Media.Imaging.BitmapImage bmp)
+        {
+            byte[] byteArray = null;
+            try
+            {
+                Stream smarket = bmp.StreamSource;
+                if (smarket != null && smarket.Length > 0)
+                {
+                    //设置当前流的位置为流的开始
+                    smarket.Position = 0;
+                    using (BinaryReader br = new BinaryReader(smarket))
+                    {
+                        byteArray = br.ReadBytes((int)smarket.Length);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine("图片转换到数组失败！{0}", ex);
+                return null;
+            }
+            return byteArray;
+        }
+
+        /// <summary>
+        /// 字节转图片
+        /// </summary>
+        /// <param name="byteArray"></param>
+        /// <returns></returns>
+        public static BitmapImage ToImage(byte[] byteArray)
+        {
+            BitmapImage result = null;
+            try
+            {
+                result = new BitmapImage();
+                result.BeginInit();
+                result.StreamSource = new MemoryStream(byteArray);
+                result.EndInit();
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine("数组转换到图片失败！{0}", ex);
+                result = null;
+            }
+
+            return result;
+        }
+
+        /// <summary>
+        /// 通过路径加载BitmapImage图片
+        /// </summary>
+        /// <param name="path">路径</param>
+        /// <returns></returns>
+        public static BitmapImage LoadBitmapImageByPath(string path)
+        {
+            try
+            {
+                if (!File.Exists(path))
+                {
+                    return null;
+                }
+
+                BitmapImage result = new BitmapImage();
+                using (FileStream file = new FileStream(path, FileMode.Open, FileAccess.Read))
+                {
+                    using (BinaryReader reader = new BinaryReader(file))
+                    {
+                        byte[] bytes = reader.ReadBytes((int)file.Length);
+                        result.BeginInit();
+                        result.StreamSource = new MemoryStream(bytes);
+                        result.EndInit();
+                    }
+                }
+
+                return result;
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+
+
+        }
+
+        /// <summary>
+        /// 从文件路径异步加载Image
+        /// </summary>
+        /// <param name="path">文件路径</param>
+        /// <returns>异步Image</returns>
+        public static Task<System.Drawing.Image> LoadImageByPathAsync(string path)
+        {
+            return Task.Run<System.Drawing.Image>(() =>
+            {
+                return LoadImageByPath(path);
+            });
+        }
+
+        /// <summary>
+        /// 从文件路径加载Image
+        /// </summary>
+        /// <param name="path">文件路径</param>
+        /// <returns>Image</returns>
+        public static System.Drawing.Image LoadImageByPath(string path)
+        {
+            try
+            {
+                if (!File.Exists(path)) return null;
+                System.Drawing.Image result;
+                using (FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read))
+                {
+                    fs.Seek(0, SeekOrigin.Begin);
+                    result = System.Drawing.Image.FromStream(fs);
+                }
+                return result;
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// 加载图片保持源比例
+        /// </summary>
+        /// <param name="path">图片路径</param>
+        /// <param name="sourceWidth">限制宽</param>
+        /// <param name="sourceHeight">限制高</param>
+        /// <returns></returns>
+        public static BitmapImage LoadBitmapImageUniform(string path, int sourceWidth, int sourceHeight)
+        {
+            try
+            {
+                if (!File.Exists(path))
+                {
+                    return null;
+                }
+
+                BitmapImage result = new BitmapImage();
+                using (FileStream file = new FileStream(path, FileMode.Open, FileAccess.Read))
+                {
+                    using (BinaryReader reader = new BinaryReader(file))
+                    {
+                        byte[] bytes = reader.ReadBytes((int)file.Length);
+                        result.BeginInit();
+                        if (sourceWidth > 0 && sourceHeight > 0)
+                        {
+                            file.Seek(0, SeekOrigin.Begin);
+                            System.Drawing.Image image = System.Drawing.Image.FromStream(file);
+                            double iw = image.Width;
+                            double ih = image.Height;
+                            double ratio = 0;
+                            if (sourceWidth < iw || sourceHeight < ih)
+                            {
+
+                                if (iw > ih)
+                                {
+                                    result.DecodePixelWidth = sourceWidth;
+                                    ratio = sourceWidth / iw;
+                                    result.DecodePixelHeight = (int)Math.Ceiling(ih * ratio);
+                                }
+                                else
+                                {
+                                    result.DecodePixelHeight = sourceHeight;
+                                    ratio = sourceHeight / ih;
+                                    result.DecodePixelWidth = (int)Math.Ceiling(iw * ratio);
+
+                                }
+                            }
+                            else
+                            {
+                                double ww = 0;
+                                ww = sourceHeight / ih;
+                                result.DecodePixelWidth = (int)Math.Ceiling(iw * ww);
+                                result.DecodePixelHeight = (int)Math.Ceiling(ih * ww);
+                            }
+                            image.Dispose();
+                        }
+                        result.StreamSource = new MemoryStream(bytes);
+                        result.CacheOption = BitmapCacheOption.OnLoad;
+                        result.EndInit();
+                    }
+                }
+
+                return result;
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+
+
+        }
+
+        /// <summary>
+        /// Bitmap转BitmapImage
+        /// </summary>
+        /// <param name="tempMap">要转的图片</param>
+        /// <param name="imgFormat">图片格式</param>
+        /// <returns></returns>
+        public static BitmapImage BitmapToBitmapImage(System.Drawing.Bitmap tempMap, System.Drawing.Imaging.ImageFormat imgFormat)
+        {
+            try
+            {
+                BitmapImage image = new BitmapImage();
+
+                using (MemoryStream ms = new MemoryStream())
+                {
+                    tempMap.Save(ms, imgFormat);
+                    image.BeginInit();
+                    image.StreamSource = ms;
+                    image.CacheOption = BitmapCacheOption.OnLoad;
+                    image.EndInit();
+                    image.Freeze();
+                }
+                return image;
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+
+        }
+
+        /// <summary>
+        /// BitmapImage转Image；
+        /// </summary>
+        /// <param name="bitmapIamge"></param>
+        /// <returns></returns>
+        public static System.Drawing.Image BitmapImageToIamge(BitmapImage bitmapIamge)
+        {
+            try
+            {
+                return System.Drawing.Image.FromStream(bitmapIamge.StreamSource);
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
+
+        public static System.Drawing.Bitmap ImageSourceToBitmap(ImageSource imageSource)
+        {
+            try
+            {
+                BitmapSource m = (BitmapSource)imageSource;
+                System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(m.PixelWidth, m.PixelHeight, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+                System.Drawing.Imaging.BitmapData data = bmp.LockBits(new System.Drawing.Rectangle(System.Drawing.Point.Empty, bmp.Size),
+                     System.Drawing.Imaging.ImageLockMode.WriteOnly,
+                     System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+                m.CopyPixels(System.Windows.Int32Rect.Empty, data.Scan0, data.Height * data.Stride, data.Stride);
+                bmp.UnlockBits(data);
+                return bmp;
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(ex);
+            }
+            return null;
+        }
+        /// <summary>
+        /// RenderTargetBitmap to BitmapImage转换
+        /// </summary>
+        /// <param name="rtb"></param>
+        /// <returns></returns>
+        public static BitmapImage ConventToBitmapImage(RenderTargetBitmap rtb)
+        {
+            try
+            {
+
+                PngBitmapEncoder pbe = new PngBitmapEncoder();
+                BitmapImage bmp = new BitmapImage();
+                using (MemoryStream stream = new MemoryStream())
+                {
+                    pbe.Frames.Add(BitmapFrame.Create(rtb));
+                    pbe.Save(stream);
+                    stream.Position = 0;
+                    using (BinaryReader reader = new BinaryReader(stream))
+                    {
+                        byte[] bytes = reader.ReadBytes((int)stream.Length);
+                        bmp.BeginInit();
+                        bmp.StreamSource = new MemoryStream(bytes);
+                        bmp.EndInit();
+                        bmp.CacheOption = BitmapCacheOption.OnLoad;
+                        bmp.Freeze();
+                    }
+                }
+
+                return bmp;
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
+        /// <summary>
+        /// 保存BitmapImage为jpg图片
+        /// </summary>
+        /// <param name="bi">被保存的BitmapImage</param>
+        /// <param name="path">保存路径</param>
+        /// <returns></returns>
+        public static bool SaveBitmapImageAsJpg(BitmapImage bi, string path)
+        {
+            try
+            {
+                string bootPath = path.Substring(0, path.LastIndexOf("\\"));
+                if (!Directory.Exists(bootPath))
+                {
+                    Directory.CreateDirectory(bootPath);
+                }
+                JpegBitmapEncoder encoder = new JpegBitmapEncoder();
+                encoder.Frames.Add(BitmapFrame.Create(bi));
+                using (FileStream file = new FileStream(path, FileMode.Create, FileAccess.ReadWrite))
+                {
+                    encoder.Save(file);
+                }
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// 保存BitmapImage为png图片
+        /// </summary>
+        /// <param name="bi">被保存的BitmapImage</param>
+        /// <param name="path">保存路径</param>
+        /// <returns></returns>
+        public static bool SaveBitmapImageAsPng(BitmapImage bi, string path)
+        {
+            try
+            {
+                string bootPath = path.Substring(0, path.LastIndexOf("\\"));
+                if (!Directory.Exists(bootPath))
+                {
+                    Directory.CreateDirectory(bootPath);
+                }
+                PngBitmapEncoder encoder = new PngBitmapEncoder();
+                encoder.Frames.Add(BitmapFrame.Create(bi));
+                using (FileStream file = new FileStream(path, FileMode.Create, FileAccess.ReadWrite))
+                {
+                    encoder.Save(file);
+                }
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        /// <summary> 缩放处理图片函数 规则
+        /// Crops the image.
+        /// </summary>
+        /// <param name="sourceImage">The image.</param>
+        /// <param name="width">The width.</param>
+        /// <param name="height">The height.</param>
+        /// <returns></returns>
+        public static Task<System.Drawing.Image> ZoomPictureAsync(System.Drawing.Image SourceImage, int width, int height)
+        {
+            return Task.Run<System.Drawing.Image>(() =>
+            {
+                try
+                {
+                    if (SourceImage.Width == width && SourceImage.Height == height)
+                        return SourceImage;
+                    var sourceFormat = SourceImage.RawFormat;
+                    Bitmap img = new Bitmap(width, height);
+                    Graphics gs = Graphics.FromImage(img);
+                    int drawWidth = SourceImage.Width > width ? width : SourceImage.Width;
+                    int drawHeight = SourceImage.Height > height ? height : SourceImage.Height;
+
+                    gs.Clear(System.Drawing.Color.White);
+                    gs.DrawImage(SourceImage, (width - drawWidth) / 2, (height - drawHeight) / 2, drawWidth, drawHeight);
+
+                    SourceImage.Dispose();
+                    gs.Dispose();
+                    return img;
+                }
+                catch(Exception )
+                {
+
+                }
+                return null;
+            });
+        }
+
+
+
+        public static Task<System.Drawing.Image> ZoomPictureAsync_QR(System.Drawing.Image SourceImage, int width, int height)
+        {
+            return Task.Run<System.Drawing.Image>(() =>
+            {
+                try
+                {
+                    if (SourceImage.Width == width && SourceImage.Height == height)
+                        return SourceImage;
+                    var sourceFormat = SourceImage.RawFormat;
+                    Bitmap bitmap = new Bitmap(width, height);
+                    Graphics graphics = Graphics.FromImage(bitmap);
+                    graphics.Clear(System.Drawing.Color.White);
+                    var x = (width - 150) / 2;
+                    var y = (height - 150) / 2;
+                    graphics.DrawImage(SourceImage, 0, 0, 150, 150);
+                    SourceImage.Dispose();
+                    graphics.Dispose();
+                    return bitmap;
+                }
+                catch (Exception )
+                {
+
+                }
+                return null;
+            });
+        }
+
+        /// <summary>
+        /// 将图片以177x177绘制到指定大小白底画布的左上角
+        /// </summary>
+        /// <param name="SourceImage">图片</param>
+        /// <param name="width">画布宽度</param>
+        /// <param name="height">画布高度</param>
+        /// <returns></returns>
+        public static Task<System.Drawing.Image> ZoomPictureAsync_NameTag(System.Drawing.Image SourceImage, int width, int height)
+        {
+            return Task.Run<System.Drawing.Image>(() =>
+            {
+                try
+                {
+                    if (SourceImage.Width == width && SourceImage.Height == height)
+                        return SourceImage;
+                    var sourceFormat = SourceImage.RawFormat;
+                    Bitmap bitmap = new Bitmap(width, height);
+                    Graphics graphics = Graphics.FromImage(bitmap);
+                    graphics.Clear(System.Drawing.Color.White);
+                    var x = (width - 150) / 2;
+                    var y = (height - 150) / 2;
+                    graphics.DrawImage(SourceImage, 0, 0, 177, 177);
+                    SourceImage.Dispose();
+                    graphics.Dispose();
+                    return bitmap;
+                }
+                catch (Exception )
+                {
+
+                }
+                return null;
+            });
+        }
+        /// <summary>
+        /// 截取图片中指定矩形区域
+        /// </summary>
+        /// <param name="image">图片</param>
+        /// <param name="rect">矩形坐标</param>
+        /// <returns></returns>
+        public static Bitmap ClipBitmap(System.Drawing.Image image, System.Drawing.Rectangle rect)
+        {
+            if (image == null) return null;
+            Bitmap bmp = new Bitmap(rect.Width, rect.Height);
+            Graphics graphics = Graphics.FromImage(bmp);
+            graphics.SmoothingMode = SmoothingMode.HighQuality;
+            graphics.DrawImage(image, new System.Drawing.Rectangle(0, 0, rect.Width, rect.Height), rect, GraphicsUnit.Pixel);
+            graphics.Dispose();
+            return bmp;
+        }
+    }
+}
