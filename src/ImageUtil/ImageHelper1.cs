@@ -37,6 +37,7 @@ namespace e_inkAPP
                     float percent = Math.Min(hpercent, wpercent);
                     Console.WriteLine("最终选择比例：{0}", percent);
                     fontSize *= percent;
+                    myfont.Dispose();
                     myfont = new Font(fontName, fontSize, GraphicsUnit.Pixel);
                 }
                 return myfont;
@@ -67,6 +68,7 @@ namespace e_inkAPP
                     float percent = Math.Min(hpercent, wpercent);
                     Console.WriteLine("最终选择比例：{0}", percent);
                     fontSize *= percent;
+                    myfont.Dispose();
                     myfont = new Font(fontName, fontSize, GraphicsUnit.Pixel);
                 }
                 return myfont;
@@ -97,6 +99,7 @@ namespace e_inkAPP
                     float percent = Math.Min(hpercent, wpercent);
                     Console.WriteLine("最终选择比例：{0}", percent);
                     fontSize *= percent;
+                    myfont.Dispose();
                     myfont = new Font(fontName, fontSize, GraphicsUnit.Pixel);
                 }
                 return myfont;
@@ -118,13 +121,13 @@ namespace e_inkAPP
             //获取图像参数
             int width = ima.PixelWidth;//图片的宽度
             int height = ima.PixelHeight;//图片的高度
-            System.Windows.Media.PixelFormat PF = ima.Format;
+            System.Windows.Media.PixelFormat PF = PixelFormats.Bgra32;//任何格式都按bgra读取
             int stride = height * PF.BitsPerPixel / 8;//获取图片的差值（stride值）
             byte[] Bpixels = new byte[(width * stride) / (32 / 8)];
             byte[] Gpixels = new byte[(width * stride) / (32 / 8)];
             byte[] Rpixels = new byte[(width * stride) / (32 / 8)];
             //将bgra的值转换成rgb值
-            WriteableBitmap _ima = new WriteableBitmap(ima.PixelWidth, ima.PixelHeight, ima.DpiX, ima.DpiY, ima.Format, ima.Palette);
+            WriteableBitmap _ima = new WriteableBitmap(ima.PixelWidth, ima.PixelHeight, ima.DpiX, ima.DpiY, PF, null);
             //重新将数据已数组的形式写入，通道选择出错可能导致格式等问题，故另起
             int _width = _ima.PixelWidth;//图片的宽度
             int _height = _ima.PixelHeight;//图片的高度
@@ -133,7 +136,7 @@ namespace e_inkAPP
             BitmapPalette _pal = _ima.Palette;
             int _istride = _ima.PixelWidth * _ima.Format.BitsPerPixel / 8;
             byte[] _pixels = new byte[ima.PixelHeight * _istride];
-            ima.CopyPixels(_pixels, _istride, 0);
+            new FormatConvertedBitmap(ima, PF, null, 0).CopyPixels(_pixels, _istride, 0);
             for (int i = 0; i < _pixels.Length; i++)
             {
                 switch (i % 4)
@@ -232,7 +235,7 @@ namespace e_inkAPP
         /// <returns></returns>
         public static byte[] ToByteArray(string imagepath)
         {
-            FileStream fsImage = new FileStream(imagepath, FileMode.Open);
+            FileStream fsImage = new FileStream(imagepath, FileMode.Open, FileAccess.Read);
             byte[] imgbyte = new byte[fsImage.Length];
             fsImage.Read(imgbyte, 0, imgbyte.Length);
             fsImage.Close();
@@ -280,7 +283,7 @@ namespace e_inkAPP
                 {
                     //设置当前流的位置为流的开始
                     smarket.Position = 0;
-                    using (BinaryReader br = new BinaryReader(smarket))
+                    using (BinaryReader br = new BinaryReader(smarket, System.Text.Encoding.UTF8, true))
                     {
                         byteArray = br.ReadBytes((int)smarket.Length);
                     }
@@ -381,7 +384,10 @@ namespace e_inkAPP
                 using (FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read))
                 {
                     fs.Seek(0, SeekOrigin.Begin);
-                    result = System.Drawing.Image.FromStream(fs);
+                    //复制到内存流，图片使用期间其源流须保持打开
+                    MemoryStream ms = new MemoryStream();
+                    fs.CopyTo(ms);
+                    result = System.Drawing.Image.FromStream(ms);
                 }
                 return result;
             }
@@ -424,7 +430,7 @@ namespace e_inkAPP
                             if (sourceWidth < iw || sourceHeight < ih)
                             {
 
-                                if (iw > ih)
+                                if (sourceWidth / iw < sourceHeight / ih)
                                 {
                                     result.DecodePixelWidth = sourceWidth;
                                     ratio = sourceWidth / iw;
@@ -441,7 +447,7 @@ namespace e_inkAPP
                             else
                             {
                                 double ww = 0;
-                                ww = sourceHeight / ih;
+                                ww = Math.Min(sourceWidth / iw, sourceHeight / ih);
                                 result.DecodePixelWidth = (int)Math.Ceiling(iw * ww);
                                 result.DecodePixelHeight = (int)Math.Ceiling(ih * ww);
                             }
@@ -551,8 +557,8 @@ namespace e_inkAPP
                         byte[] bytes = reader.ReadBytes((int)stream.Length);
                         bmp.BeginInit();
                         bmp.StreamSource = new MemoryStream(bytes);
-                        bmp.EndInit();
                         bmp.CacheOption = BitmapCacheOption.OnLoad;
+                        bmp.EndInit();
                         bmp.Freeze();
                     }
                 }
@@ -574,7 +580,7 @@ namespace e_inkAPP
         {
             try
             {
-                string bootPath = path.Substring(0, path.LastIndexOf("\\"));
+                string bootPath = Path.GetDirectoryName(Path.GetFullPath(path));
                 if (!Directory.Exists(bootPath))
                 {
                     Directory.CreateDirectory(bootPath);
@@ -603,7 +609,7 @@ namespace e_inkAPP
         {
             try
             {
-                string bootPath = path.Substring(0, path.LastIndexOf("\\"));
+                string bootPath = Path.GetDirectoryName(Path.GetFullPath(path));
                 if (!Directory.Exists(bootPath))
                 {
                     Directory.CreateDirectory(bootPath);
@@ -640,8 +646,9 @@ namespace e_inkAPP
                     var sourceFormat = SourceImage.RawFormat;
                     Bitmap img = new Bitmap(width, height);
                     Graphics gs = Graphics.FromImage(img);
-                    int drawWidth = SourceImage.Width > width ? width : SourceImage.Width;
-                    int drawHeight = SourceImage.Height > height ? height : SourceImage.Height;
+                    double zoom = Math.Min(1, Math.Min((double)width / SourceImage.Width, (double)height / SourceImage.Height));//等比例缩小
+                    int drawWidth = (int)Math.Round(SourceImage.Width * zoom);
+                    int drawHeight = (int)Math.Round(SourceImage.Height * zoom);
 
                     gs.Clear(System.Drawing.Color.White);
                     gs.DrawImage(SourceImage, (width - drawWidth) / 2, (height - drawHeight) / 2, drawWidth, drawHeight);

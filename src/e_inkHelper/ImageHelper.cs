@@ -23,7 +23,8 @@ namespace e_inkAPP
         public static Font AutoFont(int imgWidth, int imgHeight, string fontName, string text, int fontMaxWidth,
             StringFormat stringFormat, TextFormatFlags textFormatFlags)
         {
-            Graphics g = Graphics.FromImage(new Bitmap(imgWidth, imgHeight));
+            Bitmap bitmap = new Bitmap(imgWidth, imgHeight);
+            Graphics g = Graphics.FromImage(bitmap);
             float fontSize = 1.0f;
             Font font = new Font(fontName, fontSize, System.Drawing.GraphicsUnit.Pixel);
 
@@ -39,8 +40,10 @@ namespace e_inkAPP
             Console.WriteLine("最终选择比例：{0}", scale);
 
             fontSize = scale * fontSize;
+            font.Dispose();
             font = new Font(fontName, fontSize, System.Drawing.GraphicsUnit.Pixel);
             g.Dispose();
+            bitmap.Dispose();
             return font;
         }
 
@@ -53,13 +56,13 @@ namespace e_inkAPP
             int CountRed = 0;
             int width = ima.PixelWidth;
             int height = ima.PixelHeight;
-            System.Windows.Media.PixelFormat pf = ima.Format;//Image的格式
+            System.Windows.Media.PixelFormat pf = System.Windows.Media.PixelFormats.Bgra32;//按bgra读取像素
             int rawStride = (height * pf.BitsPerPixel) / 8;
             byte[] rawImage = new byte[(width * rawStride) / 4];
             byte[] rawImage1 = new byte[(width * rawStride) / 4];
             byte[] rawImage2 = new byte[(width * rawStride) / 4];
             WriteableBitmap wbmp = new WriteableBitmap(ima.PixelWidth,
-                ima.PixelHeight, ima.DpiX, ima.DpiY, ima.Format, ima.Palette);
+                ima.PixelHeight, ima.DpiX, ima.DpiY, pf, null);
             int width1 = wbmp.PixelWidth;
             int height1 = wbmp.PixelHeight;
             double dpix = wbmp.DpiX;
@@ -68,7 +71,7 @@ namespace e_inkAPP
             System.Windows.Media.Imaging.BitmapPalette pm1 = wbmp.Palette;
             int rawStride1 = wbmp.PixelWidth * wbmp.Format.BitsPerPixel / 8;
             byte[] rawImage11 = new byte[ima.PixelHeight * rawStride1];
-            ima.CopyPixels(rawImage11, rawStride1, 0);
+            new FormatConvertedBitmap(ima, pf, null, 0).CopyPixels(rawImage11, rawStride1, 0);
             for (int i = 0; i < rawImage11.Length; i++)
             {
                 switch (i % 4)
@@ -169,7 +172,7 @@ namespace e_inkAPP
         public static byte[] ToByteArray(string imagepath)//将图片文件转换成二进制数据
         {
             //实例化一个文件流--->与写入的文件相关联
-            FileStream fs = new FileStream(imagepath, FileMode.Open);
+            FileStream fs = new FileStream(imagepath, FileMode.Open, FileAccess.Read);
             //将打开的文件装换成二进制流
             byte[] by = new byte[fs.Length];
             //读取二进制数据
@@ -220,7 +223,7 @@ namespace e_inkAPP
                 if (stream != null && stream.Length > 0)
                 {
                     stream.Position = 0;
-                    using (System.IO.BinaryReader br = new System.IO.BinaryReader(stream))
+                    using (System.IO.BinaryReader br = new System.IO.BinaryReader(stream, System.Text.Encoding.UTF8, true))
                     {
                         res = br.ReadBytes((int)stream.Length);
                     }
@@ -334,7 +337,10 @@ namespace e_inkAPP
                 using (var fs = new FileStream(path, FileMode.Open, FileAccess.Read))
                 {
                     fs.Seek(0, SeekOrigin.Begin);
-                    var image = System.Drawing.Image.FromStream(fs);
+                    //复制到内存流，图片使用期间其源流须保持打开
+                    var ms = new MemoryStream();
+                    fs.CopyTo(ms);
+                    var image = System.Drawing.Image.FromStream(ms);
                     return image;
                 }
             }
@@ -376,7 +382,7 @@ namespace e_inkAPP
                             var scale = 0d;
                             if (sourceWidth < tempW || sourceHeight < tempH)
                             {
-                                if (tempW > tempH)
+                                if (sourceWidth / tempW < sourceHeight / tempH)
                                 {
                                     bitmapIamge.DecodePixelWidth = sourceWidth;
                                     scale = sourceWidth / tempW;
@@ -392,7 +398,7 @@ namespace e_inkAPP
                             else
                             {
                                 var heightScale = 0d;
-                                heightScale = sourceHeight / tempH;
+                                heightScale = Math.Min(sourceWidth / tempW, sourceHeight / tempH);
                                 bitmapIamge.DecodePixelWidth = (int)Math.Ceiling(tempW * heightScale);
                                 bitmapIamge.DecodePixelHeight = (int)Math.Ceiling(tempH * heightScale);
                             }
@@ -510,8 +516,8 @@ namespace e_inkAPP
                         byte[] bty = binaryReader.ReadBytes((int)ms.Length);
                         image.BeginInit();
                         image.StreamSource = new MemoryStream(bty);
-                        image.EndInit();
                         image.CacheOption = BitmapCacheOption.OnLoad;
+                        image.EndInit();
                         image.Freeze();
                     }
                 }
@@ -534,14 +540,14 @@ namespace e_inkAPP
             try
             {
                 //如果文件路径不存在 先创建
-                var dir = path.Substring(0, path.LastIndexOf("\\"));
+                var dir = Path.GetDirectoryName(Path.GetFullPath(path));
                 if (!Directory.Exists(dir))
                 {
                     Directory.CreateDirectory(dir);
                 }
                 JpegBitmapEncoder jpegBitmapEncoder = new JpegBitmapEncoder();
                 jpegBitmapEncoder.Frames.Add(BitmapFrame.Create(bi));
-                using (FileStream fileStream = new FileStream(path, FileMode.OpenOrCreate, FileAccess.ReadWrite))
+                using (FileStream fileStream = new FileStream(path, FileMode.Create, FileAccess.ReadWrite))
                 {
                     jpegBitmapEncoder.Save(fileStream);
                 }
@@ -564,14 +570,14 @@ namespace e_inkAPP
             try
             {
                 //如果文件路径不存在 先创建
-                var dir = path.Substring(0, path.LastIndexOf("\\"));
+                var dir = Path.GetDirectoryName(Path.GetFullPath(path));
                 if (!Directory.Exists(dir))
                 {
                     Directory.CreateDirectory(dir);
                 }
                 PngBitmapEncoder pngBitmapEncoder = new PngBitmapEncoder();
                 pngBitmapEncoder.Frames.Add(BitmapFrame.Create(bi));
-                using (FileStream fileStream = new FileStream(path, FileMode.OpenOrCreate, FileAccess.ReadWrite))
+                using (FileStream fileStream = new FileStream(path, FileMode.Create, FileAccess.ReadWrite))
                 {
                     pngBitmapEncoder.Save(fileStream);
                 }
@@ -611,9 +617,10 @@ namespace e_inkAPP
                                                                     //建立目标大小的图片画布 (不设置分辨率)
                     Bitmap ImagePhoto = new Bitmap(width, height);
                     Graphics g = Graphics.FromImage(ImagePhoto);
-                    //保证横图或竖图 占满尺寸
-                    int showWidth = SourceImage.Width > width ? width : SourceImage.Width;
-                    int showHeight = SourceImage.Height > height ? height : SourceImage.Height;
+                    //按较小比例等比缩小，保证横图或竖图 占满一边
+                    double zoom = Math.Min(1, Math.Min((double)width / SourceImage.Width, (double)height / SourceImage.Height));
+                    int showWidth = (int)Math.Round(SourceImage.Width * zoom);
+                    int showHeight = (int)Math.Round(SourceImage.Height * zoom);
                     //在画布上清空版本 白色
                     g.Clear(System.Drawing.Color.White);
                     //保证图片绘制在画布中间

@@ -1,4 +1,6 @@
 using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
 using System.Windows.Forms;
 using e_inkAPP;
 using Xunit;
@@ -51,6 +53,28 @@ namespace e_inkAPP.Tests
             Assert.Equal(new byte[] { 0x7F, 0x80 }, new[] { black[450], red[450] });
             Assert.Equal(0xFE, black[14999]);
             Assert.Equal(0x00, red[14999]);
+        }
+
+        [Fact]
+        public void LoadImage_ZoomsTheLoadedPictureToTheSignKeepingItsProportions()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "ezsign-wide.png");
+            using (Bitmap wide = new Bitmap(800, 300))
+            {
+                using (Graphics graphics = Graphics.FromImage(wide))
+                {
+                    graphics.Clear(Color.Black);
+                }
+                wide.Save(path, ImageFormat.Png);
+            }
+
+            // 800x300 -> 296x111 in the middle of 296x128, and 400x150 in the middle of 400x300: white above, black in the middle
+            Bitmap small = (Bitmap)ImageHelper.ZoomPictureAsync(ImageHelper.LoadImageByPath(path), 296, 128).Result;
+            Bitmap large = (Bitmap)ImageHelper1.ZoomPictureAsync(ImageHelper1.LoadImageByPath(path), 400, 300).Result;
+            File.Delete(path);
+
+            Assert.Equal(new[] { Color.White.ToArgb(), Color.Black.ToArgb() }, new[] { small.GetPixel(148, 2).ToArgb(), small.GetPixel(148, 64).ToArgb() });
+            Assert.Equal(new[] { Color.White.ToArgb(), Color.Black.ToArgb() }, new[] { large.GetPixel(200, 40).ToArgb(), large.GetPixel(200, 150).ToArgb() });
         }
 
         [Theory]
