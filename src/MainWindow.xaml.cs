@@ -89,13 +89,13 @@ namespace e_inkAPP
             {
                 // 读取之前的打开次数
                 int previousCount = int.Parse(File.ReadAllText(countText));
-                Console.WriteLine($"这是第 {previousCount} 次打开该软件。");
-                File.WriteAllText(countText, "0");
+                Console.WriteLine($"这是第 {previousCount + 1} 次打开该软件。");
+                File.WriteAllText(countText, (previousCount + 1).ToString());
             }
             else
             {
                 // 如果文件不存在，创建文件
-                File.WriteAllText(countText, "0");
+                File.WriteAllText(countText, "1");
                 Console.WriteLine("这是第 1 次打开该软件。");
             }
 
@@ -277,6 +277,8 @@ namespace e_inkAPP
 
                 Bitmap btmap = new Bitmap(image);
                 imageLoad = ImageHelper.BitmapToBitmapImage(btmap, ImageFormat.Png); //将Bitmap转成BitmapImage格式，然后再显示
+                btmap.Dispose();
+                image.Dispose();
 
                  ImageToRWBAsync();
 
@@ -321,6 +323,7 @@ namespace e_inkAPP
             try
             {
                 Console.WriteLine("-------------------------------------");
+                graphics?.Dispose();
                 graphics = System.Drawing.Graphics.FromImage(bitmapPreview);
                 graphics.Clear(FontItem.BackColor);
                 graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
@@ -399,8 +402,9 @@ namespace e_inkAPP
                     ImgeFont.Source = preview;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Console.WriteLine(ex.ToString());
             }
         }
 
@@ -409,7 +413,7 @@ namespace e_inkAPP
             try
             {
                 ResourceDictionary language = System.Windows.Application.LoadComponent(new Uri(@"Resource/Language/" + str + ".xaml", UriKind.Relative)) as ResourceDictionary;    //切换语言
-                System.Windows.Application.Current.Resources.MergedDictionaries.Remove(language);
+                System.Windows.Application.Current.Resources.MergedDictionaries.Clear();
                 System.Windows.Application.Current.Resources.MergedDictionaries.Add(language);
                 if (!str.Equals(e_inkAPP.Properties.Settings.Default.language))
                 {
@@ -587,6 +591,8 @@ namespace e_inkAPP
             }
             catch (Exception ex)
             {
+                Console.WriteLine(ex.ToString());
+                serialPort.Close();
             }
             MessageBox.Show(content, this.FindResource("tips") as string);
             ProgressBar1.Value = 100;
@@ -776,6 +782,7 @@ namespace e_inkAPP
             {
                 MessageBox.Show(this.FindResource("sendFailed") as string, this.FindResource("tips") as string);
             }
+            serialPort.Close();
         }
 
         private async void MenuItemNext_Click(object sender, RoutedEventArgs e)
@@ -790,6 +797,7 @@ namespace e_inkAPP
             {
                 MessageBox.Show(this.FindResource("sendFailed") as string, this.FindResource("tips") as string);
             }
+            serialPort.Close();
         }
 
         private async void MenuItemPowerOff_Click(object sender, RoutedEventArgs e)
@@ -804,6 +812,7 @@ namespace e_inkAPP
             {
                 MessageBox.Show(this.FindResource("sendFailed") as string, this.FindResource("tips") as string);
             }
+            serialPort.Close();
         }
         private void MenuItemScan_Checked(object sender, RoutedEventArgs e)
         {
@@ -820,6 +829,7 @@ namespace e_inkAPP
             {
                 MessageBox.Show(this.FindResource("sendFailed") as string, this.FindResource("tips") as string);
             }
+            serialPort.Close();
         }
         private void ButtonGetView_Click(object sender, RoutedEventArgs e)
         {
@@ -913,6 +923,8 @@ namespace e_inkAPP
             }
             catch (Exception ex)
             {
+                Console.WriteLine(ex.ToString());
+                MessageBox.Show(ex.Message, this.FindResource("tips") as string);
             }
         }
 

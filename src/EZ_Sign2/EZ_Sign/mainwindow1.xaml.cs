@@ -113,7 +113,7 @@ namespace e_inkAPP
                 int sss = int.Parse(File.ReadAllText(filePath));
                 //输出次数到控制台
                 System.Console.WriteLine("记录为{0}，4.2寸。", sss);
-                File.WriteAllText(filePath, "1");
+                File.WriteAllText(filePath, (sss + 1).ToString());
             }
             else
             {
@@ -339,7 +339,9 @@ namespace e_inkAPP
                 Console.WriteLine("开始载入图片..." + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss:fff:ffffff"));
                 image = await ImageHelper1.LoadImageByPathAsync(path);
                 image = await ImageHelper1.ZoomPictureAsync(image, EDP.width, EDP.height);
-                imageLoad = ImageHelper1.BitmapToBitmapImage(new Bitmap(image), System.Drawing.Imaging.ImageFormat.Png);
+                using (Bitmap bitmap = new Bitmap(image))
+                    imageLoad = ImageHelper1.BitmapToBitmapImage(bitmap, System.Drawing.Imaging.ImageFormat.Png);
+                image.Dispose();
 
                 ImageToRWBAsync();
 
@@ -422,6 +424,9 @@ namespace e_inkAPP
 
 
                 // 创建 Graphics 对象
+                graphics?.Dispose();
+                graphics1?.Dispose();
+                graphics2?.Dispose();
                 graphics = Graphics.FromImage(bitmapPreview);
                 graphics1 = Graphics.FromImage(bitmapPreview);
                 graphics2 = Graphics.FromImage(bitmapPreview);
@@ -655,7 +660,7 @@ namespace e_inkAPP
             }
             catch (Exception e)
             {
-
+                Console.WriteLine(e.ToString());
             }
         }
 
@@ -664,7 +669,7 @@ namespace e_inkAPP
             try
             {
                 ResourceDictionary dict = System.Windows.Application.LoadComponent(new Uri(@"Resource/Language/" + str + ".xaml", UriKind.Relative)) as ResourceDictionary;
-                System.Windows.Application.Current.Resources.MergedDictionaries.Remove(dict);
+                System.Windows.Application.Current.Resources.MergedDictionaries.Clear();
                 System.Windows.Application.Current.Resources.MergedDictionaries.Add(dict);
                 if (str != e_inkAPP.Properties.Settings.Default.language)
                 {
@@ -875,6 +880,8 @@ namespace e_inkAPP
             }
             catch (Exception e)
             {
+                Console.WriteLine(e.ToString());
+                serialPort.Close();
             }
             MessageBox.Show(s, FindResource("tips") as string);
             ProgressBar1.Value = 100;
@@ -1326,6 +1333,7 @@ currentTextBox == TextBoxStringInput_2 || currentTextBox == TextBoxStringInput_3
             }
             if (!await cmd.SendUp(serialPort))
                 MessageBox.Show(FindResource("sendFailed") as string, FindResource("tips") as string);
+            serialPort.Close();
         }
 
         private async void MenuItemNext_Click(object sender, RoutedEventArgs e)
@@ -1338,6 +1346,7 @@ currentTextBox == TextBoxStringInput_2 || currentTextBox == TextBoxStringInput_3
             }
             if (!await cmd.SendNext(serialPort))
                 MessageBox.Show(FindResource("sendFailed") as string, FindResource("tips") as string);
+            serialPort.Close();
         }
 
         private async void Menu_FactorySet_Click(object sender, RoutedEventArgs e)
@@ -1351,6 +1360,7 @@ currentTextBox == TextBoxStringInput_2 || currentTextBox == TextBoxStringInput_3
 
             if (!await cmd.Send_FACTORY_SET(serialPort))
                 MessageBox.Show(FindResource("sendFailed") as string, FindResource("tips") as string);
+            serialPort.Close();
 
         }
 
@@ -1365,6 +1375,7 @@ currentTextBox == TextBoxStringInput_2 || currentTextBox == TextBoxStringInput_3
 
             if (!await cmd.SendPoweroff(serialPort))
                 MessageBox.Show(FindResource("sendFailed") as string, FindResource("tips") as string);
+            serialPort.Close();
 
         }
 
@@ -1382,6 +1393,7 @@ currentTextBox == TextBoxStringInput_2 || currentTextBox == TextBoxStringInput_3
             }
             if (!await cmd.SendAssignSite(serialPort, (byte)(ComboBoxImgSite.SelectedIndex + 1)))
                 MessageBox.Show(FindResource("sendFailed") as string, FindResource("tips") as string);
+            serialPort.Close();
         }
 
         private void ButtonGetView_Click(object sender, RoutedEventArgs e)
@@ -1579,8 +1591,11 @@ currentTextBox == TextBoxStringInput_2 || currentTextBox == TextBoxStringInput_3
                 };
                 p.Start();
             }
-            catch (Exception)
-            { }
+            catch (Exception ex)
+            {
+                Console.WriteLine(ex.ToString());
+                MessageBox.Show(ex.Message, FindResource("tips") as string);
+            }
         }
 
 
