@@ -387,6 +387,7 @@ namespace e_inkAPP
                     //复制到内存流，图片使用期间其源流须保持打开
                     MemoryStream ms = new MemoryStream();
                     fs.CopyTo(ms);
+                    ms.Seek(0, SeekOrigin.Begin);
                     result = System.Drawing.Image.FromStream(ms);
                 }
                 return result;

@@ -340,6 +340,7 @@ namespace e_inkAPP
                     //复制到内存流，图片使用期间其源流须保持打开
                     var ms = new MemoryStream();
                     fs.CopyTo(ms);
+                    ms.Seek(0, SeekOrigin.Begin);
                     var image = System.Drawing.Image.FromStream(ms);
                     return image;
                 }
