@@ -17,7 +17,7 @@ namespace e_inkAPP.Tests
         [InlineData("jp")]
         public void Dictionary_DefinesEveryKeyTheWindowsLookUp(string language)
         {
-            string[] keys = new[] { "MainWindow.xaml.cs", "mainwindow1.xaml.cs" }
+            string[] keys = new[] { "MainWindow.xaml.cs", "MainWindow1.xaml.cs" }
                 .SelectMany(file => Regex.Matches(File.ReadAllText(Path.Combine(Sources, file)), @"FindResource\(""(\w+)""\)").Cast<Match>())
                 .Select(match => match.Groups[1].Value)
                 .Distinct()
