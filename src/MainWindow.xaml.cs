@@ -75,13 +75,13 @@ namespace e_inkAPP
         System.Drawing.Graphics graphics;
         private SerialPort serialPortEDP;
         private BitmapImage imageLoad = null;
-        Dispatcher dip;
-        SynchronizationContext ds;
+        Dispatcher dispatcher;
+        SynchronizationContext synchronizationContext;
         public MainWindow()
         {
             InitializeComponent();
-            dip = Dispatcher.CurrentDispatcher;
-            ds = new DispatcherSynchronizationContext();
+            dispatcher = Dispatcher.CurrentDispatcher;
+            synchronizationContext = new DispatcherSynchronizationContext();
             string countText = "open_count.txt";
 
             // 检查文件是否存在
@@ -159,8 +159,8 @@ namespace e_inkAPP
                         break;
 
                     case DBT_DEVICEREMOVECOMPLETE:  //设备拔出 
-                        Task orRemove = new Task(SerialPortCheck);
-                        orRemove.Start();
+                        Task task = new Task(SerialPortCheck);
+                        task.Start();
                         break;
                     default:
                         break;
@@ -174,13 +174,13 @@ namespace e_inkAPP
             Main_Window.Title += System.Windows.Application.ResourceAssembly.GetName().Version.ToString();
             screenZoom = GridPreview.GetScalingRatioToDevice();
 
-            ImgeFont.Width = EDP.width / screenZoom.Width;
-            ImgeFont.Height = EDP.height / screenZoom.Height;
+            ImageFont.Width = EDP.width / screenZoom.Width;
+            ImageFont.Height = EDP.height / screenZoom.Height;
 
-            GridPreview.Width = ImgeFont.Width + 61 * screenZoom.Width;
-            GridPreview.Height = ImgeFont.Height + 41.5 * screenZoom.Height;
-            GridPreview.Margin = new Thickness((GridPrivewFa.Width - GridPreview.Width) / 2, GridPreview.Margin.Top, GridPreview.Margin.Right, GridPreview.Margin.Bottom);
-            ImgeFont.Margin = new Thickness(19.3, 0, 0, 0);
+            GridPreview.Width = ImageFont.Width + 61 * screenZoom.Width;
+            GridPreview.Height = ImageFont.Height + 41.5 * screenZoom.Height;
+            GridPreview.Margin = new Thickness((GridPreviewParent.Width - GridPreview.Width) / 2, GridPreview.Margin.Top, GridPreview.Margin.Right, GridPreview.Margin.Bottom);
+            ImageFont.Margin = new Thickness(19.3, 0, 0, 0);
 
             if (RadioButtonFontColorRed.IsChecked == true)
             {
@@ -213,11 +213,11 @@ namespace e_inkAPP
         {
             try
             {
-                System.Drawing.Text.InstalledFontCollection ifc = new System.Drawing.Text.InstalledFontCollection();
+                System.Drawing.Text.InstalledFontCollection fonts = new System.Drawing.Text.InstalledFontCollection();
                 //获取本计算机上安装的字体.
-                foreach (System.Drawing.FontFamily ff in ifc.Families)
+                foreach (System.Drawing.FontFamily font in fonts.Families)
                 {
-                    int index = ComboBoxfonts.Items.Add(ff.Name);
+                    int index = ComboBoxfonts.Items.Add(font.Name);
                     if (ComboBoxfonts.Items[index].ToString() == "Arial")
                     {
                         ComboBoxfonts.SelectedIndex = index;
@@ -236,7 +236,7 @@ namespace e_inkAPP
         private void SerialPortCheck()
         {
             System.Threading.Thread.Sleep(10);
-            dip.Invoke(() =>
+            dispatcher.Invoke(() =>
             {
                 GetSerialPortName();
             });
@@ -275,12 +275,12 @@ namespace e_inkAPP
                 System.Drawing.Image image = await ImageHelper.LoadImageByPathAsync(path);
                 image = await ImageHelper.ZoomPictureAsync(image, EDP.width, EDP.height);
 
-                Bitmap btmap = new Bitmap(image);
-                imageLoad = ImageHelper.BitmapToBitmapImage(btmap, ImageFormat.Png); //将Bitmap转成BitmapImage格式，然后再显示
-                btmap.Dispose();
+                Bitmap bitmap = new Bitmap(image);
+                imageLoad = ImageHelper.BitmapToBitmapImage(bitmap, ImageFormat.Png); //将Bitmap转成BitmapImage格式，然后再显示
+                bitmap.Dispose();
                 image.Dispose();
 
-                 ImageToRWBAsync();
+                 ImageToRWB();
 
             }
             catch (Exception ex)
@@ -294,18 +294,18 @@ namespace e_inkAPP
         /// <summary>
         /// 转换三色图片
         /// </summary>
-        private void ImageToRWBAsync()
+        private void ImageToRWB()
         {
-            double color = sliderBlackRed.Value;
-            double color2 = sliderRedWhite.Value;
+            double blackRed = sliderBlackRed.Value;
+            double redWhite = sliderRedWhite.Value;
             ProgressBar1.Value = 0;
             try
             {
                 if (imageLoad != null)
                 {
-                    bitmapPreview = ImageHelper.ColorToRWB(imageLoad, color, color2);
+                    bitmapPreview = ImageHelper.ColorToRWB(imageLoad, blackRed, redWhite);
                     ImageSelect.Source = imageLoad;
-                    ImgeFont.Source = ImageHelper.BitmapToBitmapImage(bitmapPreview, ImageFormat.Png);
+                    ImageFont.Source = ImageHelper.BitmapToBitmapImage(bitmapPreview, ImageFormat.Png);
                 }
             }
             catch (Exception ex)
@@ -338,7 +338,7 @@ namespace e_inkAPP
                 }
                 if (FontItem.Text != "")
                 {
-                    System.Drawing.Font font = new System.Drawing.Font(FontItem.FontName, (float)FontItem.FontSize, GraphicsUnit.Pixel);
+                    System.Drawing.Font font = new System.Drawing.Font(FontItem.FontName, FontItem.FontSize, GraphicsUnit.Pixel);
                     SizeF sizeF = default(SizeF);
                     StringFormat format = new StringFormat();
                     System.Windows.Forms.TextFormatFlags flags = System.Windows.Forms.TextFormatFlags.NoPadding;
@@ -399,7 +399,7 @@ namespace e_inkAPP
                 BitmapImage preview = ImageHelper.BitmapToBitmapImage(bitmapPreview, ImageFormat.Png);
                 if (preview != null)
                 {
-                    ImgeFont.Source = preview;
+                    ImageFont.Source = preview;
                 }
             }
             catch (Exception ex)
@@ -465,48 +465,48 @@ namespace e_inkAPP
                 Menu1.IsEnabled = false;
                 GroupBoxTran.IsEnabled = false;
 
-                //2.图片数据封装
-                byte[] sit = { (byte)ComboBoxImgSite.SelectedIndex };
+                //图片数据封装
+                byte[] site = { (byte)ComboBoxImgSite.SelectedIndex };
                 byte[] retCmd;
                 SerialPortCmd serialPortCmd = new SerialPortCmd();
-                //2.1发送传图指令并等待响应
-                retCmd = await serialPortCmd.Send_cmdAsync(serialPort, 1, sit);
+                //发送传图指令并等待响应
+                retCmd = await serialPortCmd.Send_cmdAsync(serialPort, 1, site);
                 /***发/送图片***/
                 bool isSendOK = true;
-                int B_count = 0; //red1,black0
-                while (B_count < 2 && isSendOK)  //分别发红黑
+                int colorPlane = 0; //red1,black0
+                while (colorPlane < 2 && isSendOK)  //分别发红黑
                 {
-                    //2.2 获取图片模数
-                    byte[] ima = ImageHelper.GetE_LinkModulo(bitmapPreview, B_count != 0 ? true : false);
-                    retCmd = await serialPortCmd.Send_cmdAsync(serialPort, 3, new byte[] { sit[0], (byte)B_count });
-                    //2.2MCU头部响应
+                    //获取图片模数
+                    byte[] imageData = ImageHelper.GetE_LinkModulo(bitmapPreview, colorPlane != 0);
+                    retCmd = await serialPortCmd.Send_cmdAsync(serialPort, 3, new byte[] { site[0], (byte)colorPlane });
+                    //MCU头部响应
                     if (retCmd == null) { isSendOK = false; break; }
                     if (retCmd[1] != 1) { isSendOK = false; break; }
                     if (retCmd[2] != (byte)EDPCmdMCU._ack_OTA) { isSendOK = false; break; }
                     if (retCmd[4] != (byte)EDPCmdMCU.RDY) { isSendOK = false; break; }
                     byte[] tempByte = new byte[18];
                     int j = 0;
-                    while (j < ima.Length)
+                    while (j < imageData.Length)
                     {
                         int packIndex = j / 16;
                         tempByte[0] = (byte)((packIndex & 0xFF00) >> 8);
                         tempByte[1] = (byte)(packIndex & 0xFF);
                         ///每包16Byte，包号2Byte，共封装18Byte
-                        Array.Copy(ima, j, tempByte, 2, 16);
+                        Array.Copy(imageData, j, tempByte, 2, 16);
                         j += 16;
 
-                        //2.2.1发送一包
+                        //发送一包
                         if (await serialPortCmd.SendImageAsync(serialPort, tempByte) == false) { isSendOK = false; break; }
-                        float fzoom = j;
-                        fzoom = (fzoom / ima.Length) * 100;
-                        ProgressBar1.Value = fzoom;
+                        float progress = j;
+                        progress = (progress / imageData.Length) * 100;
+                        ProgressBar1.Value = progress;
                     }
-                    B_count += 1;
+                    colorPlane += 1;
                 }
                 if (isSendOK)
                 {
                     content = this.FindResource("sendSuccess") as string;
-                    await serialPortCmd.Send_cmdAsync(serialPort, 0, sit);
+                    await serialPortCmd.Send_cmdAsync(serialPort, 0, site);
                 }
 
             }
@@ -540,19 +540,19 @@ namespace e_inkAPP
                 byte[] cmd = new byte[4];
                 SerialPortCmd serialPortCmd = new SerialPortCmd();
                 bool isReceived = true;
-                for (int num = 0; num < 2 && isReceived; num++)
+                for (int colorPlane = 0; colorPlane < 2 && isReceived; colorPlane++)
                 {//双色
                     cmd[0] = (byte)ComboBoxImgSite.SelectedIndex;   //指定屏位置
-                    cmd[1] = (byte)num; //指定颜色
+                    cmd[1] = (byte)colorPlane; //指定颜色
                     for (int i = 0; i < EDP.width; i += 1)
                     {
                         cmd[2] = (byte)(i >> 8);
                         cmd[3] = (byte)i;
                         byte[] retCmd = await serialPortCmd.GetImageAsync(serialPort, cmd);
 
-                        float fzoom = i;
-                        fzoom = (fzoom / 295) * 100;
-                        ProgressBar1.Value = fzoom;
+                        float progress = i;
+                        progress = (progress / 295) * 100;
+                        ProgressBar1.Value = progress;
                         if (retCmd != null)
                         {
                             for (int j = 0; j < 16; j++)
@@ -560,7 +560,7 @@ namespace e_inkAPP
                                 for (int x = 0; x < 8; x++)
                                 {
                                     int b = (128 >> x) & retCmd[6 + j];
-                                    if (num == 0)
+                                    if (colorPlane == 0)
                                     {
                                         bitmapPreview.SetPixel(i, j * 8 + x, b >= 1 ? System.Drawing.Color.White : System.Drawing.Color.Black);
                                     }
@@ -584,7 +584,7 @@ namespace e_inkAPP
                 }
                 if (isReceived)
                 {
-                    ImgeFont.Source = ImageHelper.BitmapToBitmapImage(bitmapPreview, ImageFormat.Png);
+                    ImageFont.Source = ImageHelper.BitmapToBitmapImage(bitmapPreview, ImageFormat.Png);
                     content = this.FindResource("getSuccess") as string;
                     serialPort.Close();
                 }
@@ -624,7 +624,7 @@ namespace e_inkAPP
             {
                 return;
             }
-            ImageToRWBAsync();
+            ImageToRWB();
             Console.WriteLine("滑块滑动：{0},{1}", sliderBlackRed.Value, sliderRedWhite.Value);
         }
         private void ComboBoxfonts_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -633,7 +633,6 @@ namespace e_inkAPP
             {
                 #region 获取本地字体样式
                 System.Console.WriteLine(ComboBoxfonts.Items[ComboBoxfonts.SelectedIndex].ToString());
-                System.Windows.Media.FontFamily aFont = new System.Windows.Media.FontFamily(ComboBoxfonts.Items[ComboBoxfonts.SelectedIndex].ToString());
                 FontItem.FontName = ComboBoxfonts.Items[ComboBoxfonts.SelectedIndex].ToString();
                 #endregion
                 DrawText();
@@ -754,18 +753,18 @@ namespace e_inkAPP
         }
         private void ButtonImagePreview_Click(object sender, RoutedEventArgs e)
         {
-            ImageToRWBAsync();
+            ImageToRWB();
         }
         private void MenuItemSave_Click(object sender, RoutedEventArgs e)
         {
             if (bitmapPreview != null)
             {
-                System.Windows.Forms.SaveFileDialog sw = new System.Windows.Forms.SaveFileDialog();
-                sw.Filter = "Image Files (*.png)|*.png";
-                sw.FileName = "2.9_" + ComboBoxImgSite.Text + ".png";
-                if (sw.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                System.Windows.Forms.SaveFileDialog sfd = new System.Windows.Forms.SaveFileDialog();
+                sfd.Filter = "Image Files (*.png)|*.png";
+                sfd.FileName = "2.9_" + ComboBoxImgSite.Text + ".png";
+                if (sfd.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
-                    ImageHelper.SaveBitmapImageAsPng(ImageHelper.BitmapToBitmapImage(bitmapPreview, ImageFormat.Png), sw.FileName);
+                    ImageHelper.SaveBitmapImageAsPng(ImageHelper.BitmapToBitmapImage(bitmapPreview, ImageFormat.Png), sfd.FileName);
                 }
             }
         }
