@@ -81,14 +81,14 @@ namespace e_inkAPP
 
         SerialPort serialPortEDP;
         BitmapImage imageLoad;
-        Dispatcher dip;
-        SynchronizationContext ds;
+        Dispatcher dispatcher;
+        SynchronizationContext synchronizationContext;
 
         public MainWindow1()
         {
             InitializeComponent();
-            dip = Dispatcher.CurrentDispatcher;
-            ds = new DispatcherSynchronizationContext();
+            dispatcher = Dispatcher.CurrentDispatcher;
+            synchronizationContext = new DispatcherSynchronizationContext();
             MyViewModel viewModel = new MyViewModel();
             TextBoxStringInput.DataContext = viewModel;
             TextBoxStringInput_1.DataContext = viewModel;
@@ -110,10 +110,10 @@ namespace e_inkAPP
             if (File.Exists(filePath) == true)
             {
                 //读取记录
-                int sss = int.Parse(File.ReadAllText(filePath));
+                int previousCount = int.Parse(File.ReadAllText(filePath));
                 //输出次数到控制台
-                System.Console.WriteLine("记录为{0}，4.2寸。", sss);
-                File.WriteAllText(filePath, (sss + 1).ToString());
+                System.Console.WriteLine("记录为{0}，4.2寸。", previousCount);
+                File.WriteAllText(filePath, (previousCount + 1).ToString());
             }
             else
             {
@@ -221,12 +221,12 @@ namespace e_inkAPP
         {
             Main_Window1.Title += System.Windows.Application.ResourceAssembly.GetName().Version.ToString();
             screenZoom = this.GridPreview.GetScalingRatioToDevice();
-            ImgeFont.Width = 400 / screenZoom.Width;
-            ImgeFont.Height = 300 / screenZoom.Height;
-            GridPreview.Width = ImgeFont.Width + 71 * screenZoom.Width;
-            GridPreview.Height = ImgeFont.Height + 101 * screenZoom.Height;
-            GridPreview.Margin = new Thickness((GridPrivewFa.Width - GridPreview.Width) / 3, GridPreview.Margin.Top, GridPreview.Margin.Right, GridPreview.Margin.Bottom);
-            ImgeFont.Margin = new Thickness(-2, -73.4 / 2, 0, 0);
+            ImageFont.Width = EDP.width / screenZoom.Width;
+            ImageFont.Height = EDP.height / screenZoom.Height;
+            GridPreview.Width = ImageFont.Width + 71 * screenZoom.Width;
+            GridPreview.Height = ImageFont.Height + 101 * screenZoom.Height;
+            GridPreview.Margin = new Thickness((GridPreviewParent.Width - GridPreview.Width) / 3, GridPreview.Margin.Top, GridPreview.Margin.Right, GridPreview.Margin.Bottom);
+            ImageFont.Margin = new Thickness(-2, -73.4 / 2, 0, 0);
             if (RadioButtonFontColorRed.IsChecked == true)
                 FontItem.FontColor = System.Drawing.Color.Red;
             else if (RadioButtonFontColorBlack.IsChecked == true)
@@ -305,7 +305,7 @@ namespace e_inkAPP
 
             Thread.Sleep(10);
 
-            dip.Invoke(() =>
+            dispatcher.Invoke(() =>
             {
                 GetSerialPortName();
 
@@ -343,19 +343,19 @@ namespace e_inkAPP
                     imageLoad = ImageHelper1.BitmapToBitmapImage(bitmap, System.Drawing.Imaging.ImageFormat.Png);
                 image.Dispose();
 
-                ImageToRWBAsync();
+                ImageToRWB();
 
             }
-            catch (Exception y)
+            catch (Exception ex)
             {
                 imageLoad = null;
-                Console.WriteLine(y.ToString());
-                MessageBox.Show(FindResource("failedOpenImage") as string + y.Message, FindResource("tips") as string);
+                Console.WriteLine(ex.ToString());
+                MessageBox.Show(FindResource("failedOpenImage") as string + ex.Message, FindResource("tips") as string);
             }
             textBlockImageLoad.Text = "";
         }
 
-        void ImageToRWBAsync()
+        void ImageToRWB()
         {
 
             double blackRed = sliderBlackRed.Value;
@@ -366,11 +366,11 @@ namespace e_inkAPP
             {
                 if (imageLoad != null)
                 {
-                    bitmapPreview = (Bitmap)ImageHelper.ColorToRWB(imageLoad, blackRed, redWhite);
+                    bitmapPreview = ImageHelper.ColorToRWB(imageLoad, blackRed, redWhite);
 
                     ImageSelect.Source = imageLoad;
 
-                    ImgeFont.Source = ImageHelper.BitmapToBitmapImage((Bitmap)bitmapPreview, System.Drawing.Imaging.ImageFormat.Png);
+                    ImageFont.Source = ImageHelper.BitmapToBitmapImage(bitmapPreview, System.Drawing.Imaging.ImageFormat.Png);
 
                 }
 
@@ -433,41 +433,41 @@ namespace e_inkAPP
 
                 if (template == 0)
                 {
-                    graphics.FillRectangle(new System.Drawing.SolidBrush(FontItem.BackColor), new System.Drawing.RectangleF(0, 0, 400, 300));
+                    graphics.FillRectangle(new System.Drawing.SolidBrush(FontItem.BackColor), new System.Drawing.RectangleF(0, 0, EDP.width, EDP.height));
                 }
 
                 if (template == 1)
                 {
-                    graphics.FillRectangle(new System.Drawing.SolidBrush(FontItem.BackColor), new System.Drawing.RectangleF(0, 0, 400, 150));
-                    graphics1.FillRectangle(new System.Drawing.SolidBrush(FontItem.BackColor1), new System.Drawing.RectangleF(0, 150, 400, 150));
+                    graphics.FillRectangle(new System.Drawing.SolidBrush(FontItem.BackColor), new System.Drawing.RectangleF(0, 0, EDP.width, 150));
+                    graphics1.FillRectangle(new System.Drawing.SolidBrush(FontItem.BackColor1), new System.Drawing.RectangleF(0, 150, EDP.width, 150));
 
                 }
                 if (template == 2)
                 {
-                    graphics.FillRectangle(new System.Drawing.SolidBrush(FontItem.BackColor), new System.Drawing.RectangleF(0, 0, 400, 200));
-                    graphics1.FillRectangle(new System.Drawing.SolidBrush(FontItem.BackColor1), new System.Drawing.RectangleF(0, 200, 400, 100));
+                    graphics.FillRectangle(new System.Drawing.SolidBrush(FontItem.BackColor), new System.Drawing.RectangleF(0, 0, EDP.width, 200));
+                    graphics1.FillRectangle(new System.Drawing.SolidBrush(FontItem.BackColor1), new System.Drawing.RectangleF(0, 200, EDP.width, 100));
 
                 }
 
                 if (template == 3)
                 {
-                    graphics.FillRectangle(new System.Drawing.SolidBrush(FontItem.BackColor), new System.Drawing.RectangleF(0, 0, 400, 100));
-                    graphics1.FillRectangle(new System.Drawing.SolidBrush(FontItem.BackColor1), new System.Drawing.RectangleF(0, 100, 400, 100));
-                    graphics2.FillRectangle(new System.Drawing.SolidBrush(FontItem.BackColor2), new System.Drawing.RectangleF(0, 200, 400, 100));
+                    graphics.FillRectangle(new System.Drawing.SolidBrush(FontItem.BackColor), new System.Drawing.RectangleF(0, 0, EDP.width, 100));
+                    graphics1.FillRectangle(new System.Drawing.SolidBrush(FontItem.BackColor1), new System.Drawing.RectangleF(0, 100, EDP.width, 100));
+                    graphics2.FillRectangle(new System.Drawing.SolidBrush(FontItem.BackColor2), new System.Drawing.RectangleF(0, 200, EDP.width, 100));
 
                 }
                 if (template == 4)
                 {
-                    graphics.FillRectangle(new System.Drawing.SolidBrush(FontItem.BackColor), new System.Drawing.RectangleF(0, 0, 400, 150));
-                    graphics1.FillRectangle(new System.Drawing.SolidBrush(FontItem.BackColor1), new System.Drawing.RectangleF(0, 150, 400, 75));
-                    graphics2.FillRectangle(new System.Drawing.SolidBrush(FontItem.BackColor2), new System.Drawing.RectangleF(0, 225, 400, 75));
+                    graphics.FillRectangle(new System.Drawing.SolidBrush(FontItem.BackColor), new System.Drawing.RectangleF(0, 0, EDP.width, 150));
+                    graphics1.FillRectangle(new System.Drawing.SolidBrush(FontItem.BackColor1), new System.Drawing.RectangleF(0, 150, EDP.width, 75));
+                    graphics2.FillRectangle(new System.Drawing.SolidBrush(FontItem.BackColor2), new System.Drawing.RectangleF(0, 225, EDP.width, 75));
 
                 }
                 if (template == 5)
                 {
-                    graphics.FillRectangle(new System.Drawing.SolidBrush(FontItem.BackColor), new System.Drawing.RectangleF(0, 0, 400, 75));
-                    graphics1.FillRectangle(new System.Drawing.SolidBrush(FontItem.BackColor1), new System.Drawing.RectangleF(0, 75, 400, 150));
-                    graphics2.FillRectangle(new System.Drawing.SolidBrush(FontItem.BackColor2), new System.Drawing.RectangleF(0, 225, 400, 75));
+                    graphics.FillRectangle(new System.Drawing.SolidBrush(FontItem.BackColor), new System.Drawing.RectangleF(0, 0, EDP.width, 75));
+                    graphics1.FillRectangle(new System.Drawing.SolidBrush(FontItem.BackColor1), new System.Drawing.RectangleF(0, 75, EDP.width, 150));
+                    graphics2.FillRectangle(new System.Drawing.SolidBrush(FontItem.BackColor2), new System.Drawing.RectangleF(0, 225, EDP.width, 75));
                 }
                 graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.None;
                 graphics.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.NearestNeighbor;
@@ -482,9 +482,9 @@ namespace e_inkAPP
                 graphics2.TextRenderingHint = System.Drawing.Text.TextRenderingHint.SingleBitPerPixel;
                 graphics2.CompositingQuality = System.Drawing.Drawing2D.CompositingQuality.HighQuality;
 
-                System.Drawing.Font font = new System.Drawing.Font(FontItem.FontName, (float)FontItem.FontSize,  System.Drawing.GraphicsUnit.Pixel);
-                System.Drawing.Font font1 = new System.Drawing.Font(FontItem.FontName1, (float)FontItem.FontSize1, System.Drawing.GraphicsUnit.Pixel);
-                System.Drawing.Font font2 = new System.Drawing.Font(FontItem.FontName2, (float)FontItem.FontSize2, System.Drawing.GraphicsUnit.Pixel);
+                System.Drawing.Font font = new System.Drawing.Font(FontItem.FontName, FontItem.FontSize,  System.Drawing.GraphicsUnit.Pixel);
+                System.Drawing.Font font1 = new System.Drawing.Font(FontItem.FontName1, FontItem.FontSize1, System.Drawing.GraphicsUnit.Pixel);
+                System.Drawing.Font font2 = new System.Drawing.Font(FontItem.FontName2, FontItem.FontSize2, System.Drawing.GraphicsUnit.Pixel);
                 System.Drawing.StringFormat format = new System.Drawing.StringFormat();
                 System.Drawing.StringFormat format1 = new System.Drawing.StringFormat();
                 System.Drawing.StringFormat format2 = new System.Drawing.StringFormat();
@@ -510,60 +510,59 @@ namespace e_inkAPP
                     if (template == 0)
                     {
 
-                        font = ImageHelper1.AutoFont(400, 300, FontItem.FontName, FontItem.Text, 300,  format, texFlags);
+                        font = ImageHelper1.AutoFont(EDP.width, EDP.height, FontItem.FontName, FontItem.Text, EDP.height,  format, texFlags);
                     }
                     if (template == 1)
                     {
-                        font = ImageHelper1.AutoFont(400, 150, FontItem.FontName, FontItem.Text, 300, format, texFlags);
-                        font1 = ImageHelper1.AutoFont(400, 150, FontItem.FontName1, FontItem.Text1, 300,  format1, texFlags1);
+                        font = ImageHelper1.AutoFont(EDP.width, 150, FontItem.FontName, FontItem.Text, EDP.height, format, texFlags);
+                        font1 = ImageHelper1.AutoFont(EDP.width, 150, FontItem.FontName1, FontItem.Text1, EDP.height,  format1, texFlags1);
 
 
                     }
                     if (template == 2)
                     {
-                        font = ImageHelper1.AutoFont(400, 200, FontItem.FontName, FontItem.Text, 300,  format, texFlags);
-                        font1 = ImageHelper1.AutoFont(400, 100, FontItem.FontName1, FontItem.Text1, 300,  format1, texFlags1);
+                        font = ImageHelper1.AutoFont(EDP.width, 200, FontItem.FontName, FontItem.Text, EDP.height,  format, texFlags);
+                        font1 = ImageHelper1.AutoFont(EDP.width, 100, FontItem.FontName1, FontItem.Text1, EDP.height,  format1, texFlags1);
                     }
 
                     if (template == 3)
                     {
-                        font = ImageHelper1.AutoFont(400, 100, FontItem.FontName, FontItem.Text, 300,  format, texFlags);
-                        font1 = ImageHelper1.AutoFont(400, 100, FontItem.FontName1, FontItem.Text1, 300,  format1, texFlags1);
-                        font2 = ImageHelper1.AutoFont(400, 100, FontItem.FontName2, FontItem.Text2, 300,  format2, texFlags2);
+                        font = ImageHelper1.AutoFont(EDP.width, 100, FontItem.FontName, FontItem.Text, EDP.height,  format, texFlags);
+                        font1 = ImageHelper1.AutoFont(EDP.width, 100, FontItem.FontName1, FontItem.Text1, EDP.height,  format1, texFlags1);
+                        font2 = ImageHelper1.AutoFont(EDP.width, 100, FontItem.FontName2, FontItem.Text2, EDP.height,  format2, texFlags2);
                     }
                     if (template == 4)
                     {
-                        font = ImageHelper1.AutoFont(400, 150, FontItem.FontName, FontItem.Text, 300,  format, texFlags);
-                        font1 = ImageHelper1.AutoFont(400, 75, FontItem.FontName1, FontItem.Text1, 300,  format1, texFlags1);
-                        font2 = ImageHelper1.AutoFont(400, 75, FontItem.FontName2, FontItem.Text2, 300,  format2, texFlags2);
+                        font = ImageHelper1.AutoFont(EDP.width, 150, FontItem.FontName, FontItem.Text, EDP.height,  format, texFlags);
+                        font1 = ImageHelper1.AutoFont(EDP.width, 75, FontItem.FontName1, FontItem.Text1, EDP.height,  format1, texFlags1);
+                        font2 = ImageHelper1.AutoFont(EDP.width, 75, FontItem.FontName2, FontItem.Text2, EDP.height,  format2, texFlags2);
 
                     }
                     if (template == 5)
                     {
-                        font = ImageHelper1.AutoFont(400, 75, FontItem.FontName, FontItem.Text, 300,  format, texFlags);
-                        font1 = ImageHelper1.AutoFont(400, 150, FontItem.FontName1, FontItem.Text1, 300,  format1, texFlags1);
-                        font2 = ImageHelper1.AutoFont(400, 75, FontItem.FontName2, FontItem.Text2, 300,  format2, texFlags2);
+                        font = ImageHelper1.AutoFont(EDP.width, 75, FontItem.FontName, FontItem.Text, EDP.height,  format, texFlags);
+                        font1 = ImageHelper1.AutoFont(EDP.width, 150, FontItem.FontName1, FontItem.Text1, EDP.height,  format1, texFlags1);
+                        font2 = ImageHelper1.AutoFont(EDP.width, 75, FontItem.FontName2, FontItem.Text2, EDP.height,  format2, texFlags2);
                     }
 
 
 
-                    float lineModulus2 = (FontItem.Text.Count(f => "\r".Contains(f)) + 1) > 1 ? 1.02f : 1.17f;
-                    String s = FontItem.Text;
+                    float offsetY = (FontItem.Text.Count(f => "\r".Contains(f)) + 1) > 1 ? 1.02f : 1.17f;
 
                     System.Console.WriteLine(FontItem.Text);
 
                     if ((FontItem.Text.Count(f => "\r".Contains(f)) + 1) > 1)
-                        lineModulus2 = 1.02f;
+                        offsetY = 1.02f;
                     else if (FontItem.Text.Length > 2)
                     {
-                        lineModulus2 -= (FontItem.Text.Length - 2) * 0.02f;
+                        offsetY -= (FontItem.Text.Length - 2) * 0.02f;
 
-                        if (lineModulus2 < 1)
-                            lineModulus2 = 1f;
+                        if (offsetY < 1)
+                            offsetY = 1f;
                     }
 
                     // 创建 PointF 对象
-                    PointF point = new PointF(200, 150 * lineModulus2);
+                    PointF point = new PointF(200, 150 * offsetY);
                     PointF point1 = new PointF(200, 77.28f);
                     PointF point2 = new PointF(200, 226.8f);
 
@@ -582,10 +581,6 @@ namespace e_inkAPP
                     PointF point12 = new PointF(200, 263.76f);
 
 
-                    //绘制文本，进行对比
-                    System.Drawing.SizeF size = (System.Drawing.SizeF)TextRenderer.MeasureText(FontItem.Text, font,  new System.Drawing.Size(0, 0), texFlags);
-                    System.Drawing.SizeF size_a = (System.Drawing.SizeF)TextRenderer.MeasureText(FontItem.Text1, font1,  new System.Drawing.Size(0, 0), texFlags1);
-                    System.Drawing.SizeF size_b = (System.Drawing.SizeF)TextRenderer.MeasureText(FontItem.Text2, font2,  new System.Drawing.Size(0, 0), texFlags2);
 
                     if (template == 0)
                     {
@@ -652,7 +647,7 @@ namespace e_inkAPP
                         }
                         BitmapImage image = ImageHelper1.BitmapToBitmapImage(resultBitmap, System.Drawing.Imaging.ImageFormat.Png);
                         if (image != null)
-                            ImgeFont.Source = image;
+                            ImageFont.Source = image;
                     }
                 }
 
@@ -708,7 +703,7 @@ namespace e_inkAPP
 
         async void SendImageAsync(SerialPort serialPort)
         {
-            var s = FindResource("sendFailed") as string;
+            var content = FindResource("sendFailed") as string;
             if (serialPort == null || serialPort.IsOpen == false)
             {
                 return;
@@ -732,11 +727,11 @@ namespace e_inkAPP
                         }
                 }
 
-                for (int r = 0; r < 2 && proceed; r++)
+                for (int colorPlane = 0; colorPlane < 2 && proceed; colorPlane++)
                 {
 
-                    var Generate_address = ImageHelper1.GetE_LinkModulo(bitmapPreview, r == 0 ? false : true);
-                    byte[] cmd = new byte[] { site, (byte)r };
+                    var imageData = ImageHelper1.GetE_LinkModulo(bitmapPreview, colorPlane != 0);
+                    byte[] cmd = new byte[] { site, (byte)colorPlane };
                     res = await serialPortCmd.Send_cmdAsync(serialPort, 3, cmd, 0);
 
                     if (res == null)
@@ -749,24 +744,24 @@ namespace e_inkAPP
                         proceed = false;
                         break;
                     }
-                    if (res[2] != 0x03)
+                    if (res[2] != (byte)EDPCmdMCU._ack_OTA)
                     {
                         proceed = false;
                         break;
                     }
-                    if (res[4] != 0x01)
+                    if (res[4] != (byte)EDPCmdMCU.RDY)
                     {
                         proceed = false;
                         break;
                     }
 
                     byte[] buffer = new byte[18];
-                    for (int i = 0; i < Generate_address.Length;)
+                    for (int i = 0; i < imageData.Length;)
                     {
-                        int writeStart = i / 16;
-                        buffer[0] = (byte)((writeStart & 0xff00) >> 8);
-                        buffer[1] = (byte)((writeStart & 0x00ff));
-                        Array.Copy(Generate_address, i, buffer, 2, 16);
+                        int packIndex = i / 16;
+                        buffer[0] = (byte)((packIndex & 0xff00) >> 8);
+                        buffer[1] = (byte)((packIndex & 0x00ff));
+                        Array.Copy(imageData, i, buffer, 2, 16);
                         i += 16;
 
                         if (!await serialPortCmd.SendImageAsync(serialPort, buffer))
@@ -775,20 +770,20 @@ namespace e_inkAPP
                             break;
                         }
 
-                        float num = (float)i;
-                        num = (num / Generate_address.Length) * 100;
-                        ProgressBar1.Value = (double)num;
+                        float progress = i;
+                        progress = (progress / imageData.Length) * 100;
+                        ProgressBar1.Value = progress;
                         System.Console.WriteLine(ProgressBar1.Value);
                     }
                 }
 
                 if (proceed)
                 {
-                    s = FindResource("processing") as string;
+                    content = FindResource("processing") as string;
                     await serialPortCmd.Send_cmdAsync(serialPort, 0, new byte[] { site }, 0);
-                    MessageBox.Show(s, FindResource("tips") as string);
+                    MessageBox.Show(content, FindResource("tips") as string);
                     await Task.Delay(9000);
-                    s = FindResource("sendSuccess") as string;
+                    content = FindResource("sendSuccess") as string;
                 }
 
             }
@@ -796,7 +791,7 @@ namespace e_inkAPP
             {
             }
             serialPort.Close();
-            MessageBox.Show(s, FindResource("tips") as string);
+            MessageBox.Show(content, FindResource("tips") as string);
             ProgressBar1.Value = 100;
             ButtonDownload.IsEnabled = true;
             Menu1.IsEnabled = true;
@@ -809,7 +804,7 @@ namespace e_inkAPP
             {
                 return;
             }
-            var s = FindResource("failedGetImage") as string;
+            var content = FindResource("failedGetImage") as string;
             ButtonGetView.IsEnabled = false;
             Menu1.IsEnabled = false; // 在任务开始前禁用按钮 
             GroupBoxTran.IsEnabled = false;
@@ -819,22 +814,22 @@ namespace e_inkAPP
                 byte[] cmd = new byte[4];
                 SerialPortCmd serialPortCmd = new SerialPortCmd();
                 bool received = true;
-                for (int r = 0; r < 2 && received; r++)
+                for (int colorPlane = 0; colorPlane < 2 && received; colorPlane++)
                 {
                     cmd[0] = (byte)(ComboBoxImgSite.SelectedIndex + 1);
-                    cmd[1] = (byte)r;
-                    int temp = 0;
-                    for (int x = 0; x < 938; x++)
+                    cmd[1] = (byte)colorPlane;
+                    int pixelIndex = 0;
+                    for (int packIndex = 0; packIndex < 938; packIndex++)
                     {
-                        cmd[2] = (byte)(x >> 8);
-                        cmd[3] = (byte)(x);
-                        int asd, asd1;
+                        cmd[2] = (byte)(packIndex >> 8);
+                        cmd[3] = (byte)packIndex;
+                        int row, column;
                         var res = await serialPortCmd.GetImageAsync(serialPort, cmd);
 
 
-                        float num = (float)x;
-                        num = (num / 937f) * 100;
-                        ProgressBar1.Value = (double)num;
+                        float progress = packIndex;
+                        progress = (progress / 937f) * 100;
+                        ProgressBar1.Value = progress;
 
                         if (res != null)
                         {
@@ -843,20 +838,20 @@ namespace e_inkAPP
                             {
                                 for (int j = 0; j < 8; j++)
                                 {
-                                    asd = (int)(temp / 400);
-                                    asd1 = (int)(temp % 400);
-                                    int asd2 = (128 >> j) & res[6 + i];
-                                    if (temp < 120000)
+                                    row = pixelIndex / EDP.width;
+                                    column = pixelIndex % EDP.width;
+                                    int bit = (128 >> j) & res[6 + i];
+                                    if (pixelIndex < 120000)
                                     {
-                                        if (r == 0)
-                                            bitmapPreview.SetPixel(asd1, asd, asd2 >= 1 ? System.Drawing.Color.White : System.Drawing.Color.Black);
-                                        else if (asd2 >= 1)
+                                        if (colorPlane == 0)
+                                            bitmapPreview.SetPixel(column, row, bit >= 1 ? System.Drawing.Color.White : System.Drawing.Color.Black);
+                                        else if (bit >= 1)
                                         {
-                                            bitmapPreview.SetPixel(asd1, asd, System.Drawing.Color.Red);
+                                            bitmapPreview.SetPixel(column, row, System.Drawing.Color.Red);
                                         }
 
                                     }
-                                    temp++;
+                                    pixelIndex++;
                                 }
                             }
                         }
@@ -873,8 +868,8 @@ namespace e_inkAPP
                 }
                 if (received)
                 {
-                    ImgeFont.Source = ImageHelper1.BitmapToBitmapImage((Bitmap)bitmapPreview, System.Drawing.Imaging.ImageFormat.Png);
-                    s = FindResource("getSuccess") as string;
+                    ImageFont.Source = ImageHelper1.BitmapToBitmapImage(bitmapPreview, System.Drawing.Imaging.ImageFormat.Png);
+                    content = FindResource("getSuccess") as string;
                     serialPort.Close();
                 }
             }
@@ -883,7 +878,7 @@ namespace e_inkAPP
                 Console.WriteLine(e.ToString());
                 serialPort.Close();
             }
-            MessageBox.Show(s, FindResource("tips") as string);
+            MessageBox.Show(content, FindResource("tips") as string);
             ProgressBar1.Value = 100;
             ButtonGetView.IsEnabled = true;
             Menu1.IsEnabled = true;
@@ -917,8 +912,6 @@ namespace e_inkAPP
                     if (ComboBoxfonts.SelectedIndex != -1)
                     {
                         System.Console.WriteLine(ComboBoxfonts.Items[ComboBoxfonts.SelectedIndex].ToString());
-                        // 创建 FontFamily 对象
-                        System.Windows.Media.FontFamily fontFamily = new System.Windows.Media.FontFamily(ComboBoxfonts.Items[ComboBoxfonts.SelectedIndex].ToString());
                         FontItem.FontName = ComboBoxfonts.Items[ComboBoxfonts.SelectedIndex].ToString();
                         DrawText();
 
@@ -932,7 +925,6 @@ namespace e_inkAPP
                     if (ComboBoxfonts.SelectedIndex != -1)
                     {
                         System.Console.WriteLine(ComboBoxfonts.Items[ComboBoxfonts.SelectedIndex].ToString());
-                        System.Windows.Media.FontFamily fontFamily = new System.Windows.Media.FontFamily(ComboBoxfonts.Items[ComboBoxfonts.SelectedIndex].ToString());
                         FontItem.FontName1 = ComboBoxfonts.Items[ComboBoxfonts.SelectedIndex].ToString();
                         DrawText();
                     }
@@ -946,7 +938,6 @@ namespace e_inkAPP
                     if (ComboBoxfonts.SelectedIndex != -1)
                     {
                         System.Console.WriteLine(ComboBoxfonts.Items[ComboBoxfonts.SelectedIndex].ToString());
-                        System.Windows.Media.FontFamily fontFamily = new System.Windows.Media.FontFamily(ComboBoxfonts.Items[ComboBoxfonts.SelectedIndex].ToString());
                         FontItem.FontName2 = ComboBoxfonts.Items[ComboBoxfonts.SelectedIndex].ToString();
                         DrawText();
                     }
@@ -964,9 +955,9 @@ namespace e_inkAPP
                     double value = double.Parse(arg);
                     System.Console.WriteLine($"字号：{value}");
                 }
-                catch (Exception y)
+                catch (Exception ex)
                 {
-                    System.Console.WriteLine(y);
+                    System.Console.WriteLine(ex);
                 }
             }
         }
@@ -1303,7 +1294,7 @@ currentTextBox == TextBoxStringInput_2 || currentTextBox == TextBoxStringInput_3
 
         private void ButtonImagePreview_Click(object sender, RoutedEventArgs e)
         {
-            ImageToRWBAsync();
+            ImageToRWB();
         }
 
         private void MenuItemSave_Click(object sender, RoutedEventArgs e)
@@ -1564,7 +1555,7 @@ currentTextBox == TextBoxStringInput_2 || currentTextBox == TextBoxStringInput_3
         {
             if (Main_Window1.IsLoaded == false)
                 return;
-            ImageToRWBAsync();
+            ImageToRWB();
             Console.WriteLine("滑块滑动：" + sliderBlackRed.Value + "," + sliderRedWhite.Value);
         }
         private void RadioButtonLanguage_Checked(object sender, RoutedEventArgs e)
@@ -1601,7 +1592,7 @@ currentTextBox == TextBoxStringInput_2 || currentTextBox == TextBoxStringInput_3
 
         private void pictureMode_Click(object sender, MouseButtonEventArgs e)
         {
-            ImgeFont.Visibility = Visibility.Visible;
+            ImageFont.Visibility = Visibility.Visible;
         }
 
 
@@ -1615,7 +1606,7 @@ currentTextBox == TextBoxStringInput_2 || currentTextBox == TextBoxStringInput_3
             selectedShape = "Rectangle";
         }
 
-        private void ComboBoxfontsChange_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void ComboBoxtemplateChange_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             String selectedItem = ((ComboBoxItem)((ComboBox)sender).SelectedItem).Content.ToString();
 
