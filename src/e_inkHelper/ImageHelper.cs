@@ -58,48 +58,40 @@ namespace e_inkAPP
             int height = ima.PixelHeight;
             System.Windows.Media.PixelFormat pf = System.Windows.Media.PixelFormats.Bgra32;//按bgra读取像素
             int rawStride = (height * pf.BitsPerPixel) / 8;
-            byte[] rawImage = new byte[(width * rawStride) / 4];
-            byte[] rawImage1 = new byte[(width * rawStride) / 4];
-            byte[] rawImage2 = new byte[(width * rawStride) / 4];
+            byte[] redPixels = new byte[(width * rawStride) / 4];
+            byte[] greenPixels = new byte[(width * rawStride) / 4];
+            byte[] bluePixels = new byte[(width * rawStride) / 4];
             WriteableBitmap wbmp = new WriteableBitmap(ima.PixelWidth,
                 ima.PixelHeight, ima.DpiX, ima.DpiY, pf, null);
-            int width1 = wbmp.PixelWidth;
-            int height1 = wbmp.PixelHeight;
-            double dpix = wbmp.DpiX;
-            double dpiy = wbmp.DpiY;
-            System.Windows.Media.PixelFormat pf1 = wbmp.Format;
-            System.Windows.Media.Imaging.BitmapPalette pm1 = wbmp.Palette;
-            int rawStride1 = wbmp.PixelWidth * wbmp.Format.BitsPerPixel / 8;
-            byte[] rawImage11 = new byte[ima.PixelHeight * rawStride1];
-            new FormatConvertedBitmap(ima, pf, null, 0).CopyPixels(rawImage11, rawStride1, 0);
-            for (int i = 0; i < rawImage11.Length; i++)
+            int bgraStride = wbmp.PixelWidth * wbmp.Format.BitsPerPixel / 8;
+            byte[] bgraPixels = new byte[ima.PixelHeight * bgraStride];
+            new FormatConvertedBitmap(ima, pf, null, 0).CopyPixels(bgraPixels, bgraStride, 0);
+            for (int i = 0; i < bgraPixels.Length; i++)
             {
                 switch (i % 4)
                 {
-                    case 0: rawImage2[CountBlue] = rawImage11[i]; CountBlue++; break;
-                    case 1: rawImage1[CountGreen] = rawImage11[i]; CountGreen++; break;
-                    case 2: rawImage[CountRed] = rawImage11[i]; CountRed++; break;
+                    case 0: bluePixels[CountBlue] = bgraPixels[i]; CountBlue++; break;
+                    case 1: greenPixels[CountGreen] = bgraPixels[i]; CountGreen++; break;
+                    case 2: redPixels[CountRed] = bgraPixels[i]; CountRed++; break;
                 }
             }
-            byte[] ChengeGray = new byte[rawImage2.Length];
-            int Width = ima.PixelWidth;
-            int Height = ima.PixelHeight;
-            Bitmap b = new Bitmap(Width, Height, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
-            for (int i = 0; i < rawImage2.Length; i++)
+            byte[] gray = new byte[bluePixels.Length];
+            Bitmap b = new Bitmap(width, height, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
+            for (int i = 0; i < bluePixels.Length; i++)
             {
-                ChengeGray[i] = (byte)(rawImage[i] * 0.299 + rawImage1[i] * 0.587 + rawImage2[i] * 0.114);
+                gray[i] = (byte)(redPixels[i] * 0.299 + greenPixels[i] * 0.587 + bluePixels[i] * 0.114);
 
-                int x = i % Width; //横坐标
-                int y = i / Width;//纵坐标
-                if (ChengeGray[i] <= BR)
+                int x = i % width; //横坐标
+                int y = i / width;//纵坐标
+                if (gray[i] <= BR)
                 {
                     b.SetPixel(x, y, System.Drawing.Color.Black);
                 }
-                else if (ChengeGray[i] > BR && ChengeGray[i] < RW)
+                else if (gray[i] > BR && gray[i] < RW)
                 {
                     b.SetPixel(x, y, System.Drawing.Color.Red);
                 }
-                else if (ChengeGray[i] >= RW)
+                else if (gray[i] >= RW)
                 {
                     b.SetPixel(x, y, System.Drawing.Color.White);
                 };
@@ -196,7 +188,6 @@ namespace e_inkAPP
                 using (MemoryStream mStream = new MemoryStream())
                 {
                     Bitmap.Save(mStream, imageFormat);
-                    data = new byte[mStream.Length];
                     data = mStream.ToArray();
                 }
 
@@ -278,7 +269,7 @@ namespace e_inkAPP
         public static BitmapImage LoadBitmapImageByPath(string path)
         {
             //定义一个空的图片
-            BitmapImage bitmapIamge = null;
+            BitmapImage bitmapImage = null;
             try
             {
                 //如果文件不存在 返回空的图片
@@ -286,18 +277,18 @@ namespace e_inkAPP
                 {
                     return null;
                 }
-                bitmapIamge = new BitmapImage();
+                bitmapImage = new BitmapImage();
                 using (FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read))
                 {
                     using (BinaryReader binaryReader = new BinaryReader(fs))
                     {
                         byte[] bty = binaryReader.ReadBytes((int)fs.Length);
-                        bitmapIamge.BeginInit();
-                        bitmapIamge.StreamSource = new MemoryStream(bty);
-                        bitmapIamge.EndInit();
+                        bitmapImage.BeginInit();
+                        bitmapImage.StreamSource = new MemoryStream(bty);
+                        bitmapImage.EndInit();
                     }
                 }
-                return bitmapIamge;
+                return bitmapImage;
             }
             //异常了也是返回空图片
             catch (Exception e)
@@ -360,7 +351,7 @@ namespace e_inkAPP
         public static BitmapImage LoadBitmapImageUniform(string path, int sourceWidth, int sourceHeight)
         {
             //定义一个空的图片
-            BitmapImage bitmapIamge = null;
+            BitmapImage bitmapImage = null;
             try
             {
                 //如果文件不存在 返回空的图片
@@ -368,13 +359,13 @@ namespace e_inkAPP
                 {
                     return null;
                 }
-                bitmapIamge = new BitmapImage();
+                bitmapImage = new BitmapImage();
                 using (FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read))
                 {
                     using (BinaryReader binaryReader = new BinaryReader(fs))
                     {
                         byte[] bty = binaryReader.ReadBytes((int)fs.Length);
-                        bitmapIamge.BeginInit();
+                        bitmapImage.BeginInit();
                         if (sourceWidth > 0 && sourceHeight > 0)
                         {
                             var img = System.Drawing.Image.FromStream(new MemoryStream(bty));
@@ -385,32 +376,31 @@ namespace e_inkAPP
                             {
                                 if (sourceWidth / tempW < sourceHeight / tempH)
                                 {
-                                    bitmapIamge.DecodePixelWidth = sourceWidth;
+                                    bitmapImage.DecodePixelWidth = sourceWidth;
                                     scale = sourceWidth / tempW;
-                                    bitmapIamge.DecodePixelHeight = (int)Math.Ceiling(tempH * scale);
+                                    bitmapImage.DecodePixelHeight = (int)Math.Ceiling(tempH * scale);
                                 }
                                 else
                                 {
-                                    bitmapIamge.DecodePixelHeight = sourceHeight;
+                                    bitmapImage.DecodePixelHeight = sourceHeight;
                                     scale = sourceHeight / tempH;
-                                    bitmapIamge.DecodePixelWidth = (int)Math.Ceiling(tempW * scale);
+                                    bitmapImage.DecodePixelWidth = (int)Math.Ceiling(tempW * scale);
                                 }
                             }
                             else
                             {
-                                var heightScale = 0d;
-                                heightScale = Math.Min(sourceWidth / tempW, sourceHeight / tempH);
-                                bitmapIamge.DecodePixelWidth = (int)Math.Ceiling(tempW * heightScale);
-                                bitmapIamge.DecodePixelHeight = (int)Math.Ceiling(tempH * heightScale);
+                                scale = Math.Min(sourceWidth / tempW, sourceHeight / tempH);
+                                bitmapImage.DecodePixelWidth = (int)Math.Ceiling(tempW * scale);
+                                bitmapImage.DecodePixelHeight = (int)Math.Ceiling(tempH * scale);
                             }
                             img.Dispose();
                         }
-                        bitmapIamge.StreamSource = new MemoryStream(bty);
-                        bitmapIamge.CacheOption = BitmapCacheOption.OnLoad;
-                        bitmapIamge.EndInit();
+                        bitmapImage.StreamSource = new MemoryStream(bty);
+                        bitmapImage.CacheOption = BitmapCacheOption.OnLoad;
+                        bitmapImage.EndInit();
                     }
                 }
-                return bitmapIamge;
+                return bitmapImage;
             }
             //异常了也是返回空图片
             catch (Exception e)
@@ -434,19 +424,19 @@ namespace e_inkAPP
         {
             try
             {
-                BitmapImage bitmapIamge = new BitmapImage();
+                BitmapImage bitmapImage = new BitmapImage();
 
                 using (MemoryStream memoryStream = new MemoryStream())
                 {
                     tempMap.Save(memoryStream, imgFormat);
-                    bitmapIamge.BeginInit();
-                    bitmapIamge.StreamSource = memoryStream;
-                    bitmapIamge.CacheOption = BitmapCacheOption.OnLoad;
-                    bitmapIamge.EndInit();
-                    bitmapIamge.Freeze();
+                    bitmapImage.BeginInit();
+                    bitmapImage.StreamSource = memoryStream;
+                    bitmapImage.CacheOption = BitmapCacheOption.OnLoad;
+                    bitmapImage.EndInit();
+                    bitmapImage.Freeze();
                 }
 
-                return bitmapIamge;
+                return bitmapImage;
             }
             catch (Exception)
             {
@@ -455,16 +445,16 @@ namespace e_inkAPP
         }
 
         /// <summary>
-        /// BitmapImage转BitmapSource/Iamge
+        /// BitmapImage转BitmapSource/Image
         /// </summary>
-        /// <param name="bitmapIamge"></param>
+        /// <param name="bitmapImage"></param>
         /// <returns></returns>
-        public static System.Drawing.Image BitmapImageToIamge(BitmapImage bitmapIamge)
+        public static System.Drawing.Image BitmapImageToImage(BitmapImage bitmapImage)
         {
             try
             {
                 //BitmapSource转换为Image.Image图片
-                return System.Drawing.Image.FromStream(bitmapIamge.StreamSource);
+                return System.Drawing.Image.FromStream(bitmapImage.StreamSource);
             }
             catch (Exception e)
             {
@@ -501,7 +491,7 @@ namespace e_inkAPP
         /// </summary>
         /// <param name="rtb"></param>
         /// <returns></returns>
-        public static BitmapImage ConventToBitmapImage(RenderTargetBitmap rtb)
+        public static BitmapImage ConvertToBitmapImage(RenderTargetBitmap rtb)
         {
             try
             {
@@ -614,8 +604,7 @@ namespace e_inkAPP
                         return SourceImage;
                     }
 
-                    ImageFormat imageFormat = SourceImage.RawFormat;//取得原图片格式
-                                                                    //建立目标大小的图片画布 (不设置分辨率)
+                    //建立目标大小的图片画布 (不设置分辨率)
                     Bitmap ImagePhoto = new Bitmap(width, height);
                     Graphics g = Graphics.FromImage(ImagePhoto);
                     //按较小比例等比缩小，保证横图或竖图 占满一边
