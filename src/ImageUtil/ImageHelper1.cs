@@ -48,7 +48,7 @@ namespace e_inkAPP
         /// 参考图片大小计算最合适字体大小(居左显示)
         /// </summary>
         public static Font AutoFontLeft(int imgWidth, int imgHeight, string fontName, string text,
-            int fontMaxWidth, StringFormat stringFormat1, TextFormatFlags textFormatFlags1)
+            int fontMaxWidth, StringFormat stringFormat, TextFormatFlags textFormatFlags)
         {
             using (Bitmap bmp = new Bitmap(imgWidth, imgHeight))
             using (Graphics graphics = Graphics.FromImage(bmp))
@@ -59,7 +59,7 @@ namespace e_inkAPP
                 if (string.IsNullOrEmpty(text) == false)
                 {
                     //根据字体及内容得出单行字体需要宽高度
-                    SizeF textSize = graphics.MeasureString(text, myfont, fontMaxWidth, stringFormat1);
+                    SizeF textSize = graphics.MeasureString(text, myfont, fontMaxWidth, stringFormat);
                     Console.Write("初次取得字符大小wh：{0}，{1}   ", textSize.Width, textSize.Height);
                     //计算比例，实高度/单行字体高度 ， 实际宽度/单行字体宽度
                     //其中最小比例为最合适，整体乘以这个比例，得出最合适字体大小
@@ -79,7 +79,7 @@ namespace e_inkAPP
         /// 参考图片大小计算最合适字体大小(居右显示)
         /// </summary>
         public static Font AutoFontRight(int imgWidth, int imgHeight, string fontName, string text,
-            int fontMaxWidth, StringFormat stringFormat1, TextFormatFlags textFormatFlags1)
+            int fontMaxWidth, StringFormat stringFormat, TextFormatFlags textFormatFlags)
         {
             using (Bitmap bmp = new Bitmap(imgWidth, imgHeight))
             using (Graphics graphics = Graphics.FromImage(bmp))
@@ -90,7 +90,7 @@ namespace e_inkAPP
                 if (string.IsNullOrEmpty(text) == false)
                 {
                     //根据字体及内容得出单行字体需要宽高度
-                    SizeF textSize = graphics.MeasureString(text, myfont, fontMaxWidth, stringFormat1);
+                    SizeF textSize = graphics.MeasureString(text, myfont, fontMaxWidth, stringFormat);
                     Console.Write("初次取得字符大小wh：{0}，{1}   ", textSize.Width, textSize.Height);
                     //计算比例，实高度/单行字体高度 ， 实际宽度/单行字体宽度
                     //其中最小比例为最合适，整体乘以这个比例，得出最合适字体大小
@@ -123,17 +123,12 @@ namespace e_inkAPP
             int height = ima.PixelHeight;//图片的高度
             System.Windows.Media.PixelFormat PF = PixelFormats.Bgra32;//任何格式都按bgra读取
             int stride = height * PF.BitsPerPixel / 8;//获取图片的差值（stride值）
-            byte[] Bpixels = new byte[(width * stride) / (32 / 8)];
-            byte[] Gpixels = new byte[(width * stride) / (32 / 8)];
             byte[] Rpixels = new byte[(width * stride) / (32 / 8)];
+            byte[] Gpixels = new byte[(width * stride) / (32 / 8)];
+            byte[] Bpixels = new byte[(width * stride) / (32 / 8)];
             //将bgra的值转换成rgb值
             WriteableBitmap _ima = new WriteableBitmap(ima.PixelWidth, ima.PixelHeight, ima.DpiX, ima.DpiY, PF, null);
             //重新将数据已数组的形式写入，通道选择出错可能导致格式等问题，故另起
-            int _width = _ima.PixelWidth;//图片的宽度
-            int _height = _ima.PixelHeight;//图片的高度
-            double _dpix = _ima.DpiX;
-            double _dpiy = _ima.DpiY;
-            BitmapPalette _pal = _ima.Palette;
             int _istride = _ima.PixelWidth * _ima.Format.BitsPerPixel / 8;
             byte[] _pixels = new byte[ima.PixelHeight * _istride];
             new FormatConvertedBitmap(ima, PF, null, 0).CopyPixels(_pixels, _istride, 0);
@@ -142,7 +137,7 @@ namespace e_inkAPP
                 switch (i % 4)
                 {
                     case 0:
-                        Rpixels[BIndex] = _pixels[i];
+                        Bpixels[BIndex] = _pixels[i];
                         BIndex++;
                         break;
                     case 1:
@@ -150,32 +145,30 @@ namespace e_inkAPP
                         GIndex++;
                         break;
                     case 2:
-                        Bpixels[RIndex] = _pixels[i];
+                        Rpixels[RIndex] = _pixels[i];
                         RIndex++;
                         break;
                 }
             }
 
-            byte[] W = new byte[Rpixels.Length];
-            int ww = ima.PixelWidth;
-            int hh = ima.PixelHeight;
+            byte[] gray = new byte[Bpixels.Length];
             //生成三色图像
-            Bitmap imgTemp = new Bitmap(ww, hh, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
-            for (int i = 0; i < Rpixels.Length; i++)
+            Bitmap imgTemp = new Bitmap(width, height, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
+            for (int i = 0; i < Bpixels.Length; i++)
             {
-                W[i] = (byte)(Bpixels[i] * 0.299 + Gpixels[i] * 0.587 + Rpixels[i] * 0.114);
-                int x = i % ww;
-                int y = i / ww;
+                gray[i] = (byte)(Rpixels[i] * 0.299 + Gpixels[i] * 0.587 + Bpixels[i] * 0.114);
+                int x = i % width;
+                int y = i / width;
                 //色彩映射
-                if (W[i] <= BR)
+                if (gray[i] <= BR)
                 {
                     imgTemp.SetPixel(x, y, System.Drawing.Color.Black);
                 }
-                else if (W[i] > BR && W[i] < RW)
+                else if (gray[i] > BR && gray[i] < RW)
                 {
                     imgTemp.SetPixel(x, y, System.Drawing.Color.Red);
                 }
-                else if (W[i] >= RW)
+                else if (gray[i] >= RW)
                 {
                     imgTemp.SetPixel(x, y, System.Drawing.Color.White);
                 }
@@ -205,18 +198,18 @@ namespace e_inkAPP
                 for (int j = 0; j < bitMap_width; j++)
                 {
                     System.Drawing.Color color = bitMap.GetPixel(j, i);
-                    int temp = 0;
+                    int pixel = 0;
                     if (isRed)
                     {
-                        if (color.B == 0 && color.G == 0 && color.R == 255) { temp = 1; }
+                        if (color.B == 0 && color.G == 0 && color.R == 255) { pixel = 1; }
                     }
                     else
                     {
-                        if (color.B == 255 && color.G == 255 && color.R == 255) { temp = 1; }
+                        if (color.B == 255 && color.G == 255 && color.R == 255) { pixel = 1; }
                     }
-                    int key = 7 - j % 8;
-                    temp <<= key;
-                    value = (byte)(value | temp);
+                    int shift = 7 - j % 8;
+                    pixel <<= shift;
+                    value = (byte)(value | pixel);
                     if (j % 8 == 7)
                     {
                         returnValue[index] = value;
@@ -256,7 +249,6 @@ namespace e_inkAPP
                 using (MemoryStream ms = new MemoryStream())
                 {
                     Bitmap.Save(ms, imageFormat);
-                    bTemp = new byte[ms.Length];
                     bTemp = ms.ToArray();
                 }
 
@@ -278,14 +270,14 @@ namespace e_inkAPP
             byte[] byteArray = null;
             try
             {
-                Stream smarket = bmp.StreamSource;
-                if (smarket != null && smarket.Length > 0)
+                Stream stream = bmp.StreamSource;
+                if (stream != null && stream.Length > 0)
                 {
                     //设置当前流的位置为流的开始
-                    smarket.Position = 0;
-                    using (BinaryReader br = new BinaryReader(smarket, System.Text.Encoding.UTF8, true))
+                    stream.Position = 0;
+                    using (BinaryReader br = new BinaryReader(stream, System.Text.Encoding.UTF8, true))
                     {
-                        byteArray = br.ReadBytes((int)smarket.Length);
+                        byteArray = br.ReadBytes((int)stream.Length);
                     }
                 }
             }
@@ -447,10 +439,9 @@ namespace e_inkAPP
                             }
                             else
                             {
-                                double ww = 0;
-                                ww = Math.Min(sourceWidth / iw, sourceHeight / ih);
-                                result.DecodePixelWidth = (int)Math.Ceiling(iw * ww);
-                                result.DecodePixelHeight = (int)Math.Ceiling(ih * ww);
+                                ratio = Math.Min(sourceWidth / iw, sourceHeight / ih);
+                                result.DecodePixelWidth = (int)Math.Ceiling(iw * ratio);
+                                result.DecodePixelHeight = (int)Math.Ceiling(ih * ratio);
                             }
                             image.Dispose();
                         }
@@ -503,13 +494,13 @@ namespace e_inkAPP
         /// <summary>
         /// BitmapImage转Image；
         /// </summary>
-        /// <param name="bitmapIamge"></param>
+        /// <param name="bitmapImage"></param>
         /// <returns></returns>
-        public static System.Drawing.Image BitmapImageToIamge(BitmapImage bitmapIamge)
+        public static System.Drawing.Image BitmapImageToImage(BitmapImage bitmapImage)
         {
             try
             {
-                return System.Drawing.Image.FromStream(bitmapIamge.StreamSource);
+                return System.Drawing.Image.FromStream(bitmapImage.StreamSource);
             }
             catch (Exception)
             {
@@ -521,12 +512,12 @@ namespace e_inkAPP
         {
             try
             {
-                BitmapSource m = (BitmapSource)imageSource;
-                System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(m.PixelWidth, m.PixelHeight, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+                BitmapSource bitmapSource = (BitmapSource)imageSource;
+                System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(bitmapSource.PixelWidth, bitmapSource.PixelHeight, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
                 System.Drawing.Imaging.BitmapData data = bmp.LockBits(new System.Drawing.Rectangle(System.Drawing.Point.Empty, bmp.Size),
                      System.Drawing.Imaging.ImageLockMode.WriteOnly,
                      System.Drawing.Imaging.PixelFormat.Format32bppArgb);
-                m.CopyPixels(System.Windows.Int32Rect.Empty, data.Scan0, data.Height * data.Stride, data.Stride);
+                bitmapSource.CopyPixels(System.Windows.Int32Rect.Empty, data.Scan0, data.Height * data.Stride, data.Stride);
                 bmp.UnlockBits(data);
                 return bmp;
             }
@@ -541,7 +532,7 @@ namespace e_inkAPP
         /// </summary>
         /// <param name="rtb"></param>
         /// <returns></returns>
-        public static BitmapImage ConventToBitmapImage(RenderTargetBitmap rtb)
+        public static BitmapImage ConvertToBitmapImage(RenderTargetBitmap rtb)
         {
             try
             {
@@ -581,10 +572,10 @@ namespace e_inkAPP
         {
             try
             {
-                string bootPath = Path.GetDirectoryName(Path.GetFullPath(path));
-                if (!Directory.Exists(bootPath))
+                string dir = Path.GetDirectoryName(Path.GetFullPath(path));
+                if (!Directory.Exists(dir))
                 {
-                    Directory.CreateDirectory(bootPath);
+                    Directory.CreateDirectory(dir);
                 }
                 JpegBitmapEncoder encoder = new JpegBitmapEncoder();
                 encoder.Frames.Add(BitmapFrame.Create(bi));
@@ -610,10 +601,10 @@ namespace e_inkAPP
         {
             try
             {
-                string bootPath = Path.GetDirectoryName(Path.GetFullPath(path));
-                if (!Directory.Exists(bootPath))
+                string dir = Path.GetDirectoryName(Path.GetFullPath(path));
+                if (!Directory.Exists(dir))
                 {
-                    Directory.CreateDirectory(bootPath);
+                    Directory.CreateDirectory(dir);
                 }
                 PngBitmapEncoder encoder = new PngBitmapEncoder();
                 encoder.Frames.Add(BitmapFrame.Create(bi));
@@ -644,7 +635,6 @@ namespace e_inkAPP
                 {
                     if (SourceImage.Width == width && SourceImage.Height == height)
                         return SourceImage;
-                    var sourceFormat = SourceImage.RawFormat;
                     Bitmap img = new Bitmap(width, height);
                     Graphics gs = Graphics.FromImage(img);
                     double zoom = Math.Min(1, Math.Min((double)width / SourceImage.Width, (double)height / SourceImage.Height));//等比例缩小
@@ -676,12 +666,9 @@ namespace e_inkAPP
                 {
                     if (SourceImage.Width == width && SourceImage.Height == height)
                         return SourceImage;
-                    var sourceFormat = SourceImage.RawFormat;
                     Bitmap bitmap = new Bitmap(width, height);
                     Graphics graphics = Graphics.FromImage(bitmap);
                     graphics.Clear(System.Drawing.Color.White);
-                    var x = (width - 150) / 2;
-                    var y = (height - 150) / 2;
                     graphics.DrawImage(SourceImage, 0, 0, 150, 150);
                     SourceImage.Dispose();
                     graphics.Dispose();
@@ -710,12 +697,9 @@ namespace e_inkAPP
                 {
                     if (SourceImage.Width == width && SourceImage.Height == height)
                         return SourceImage;
-                    var sourceFormat = SourceImage.RawFormat;
                     Bitmap bitmap = new Bitmap(width, height);
                     Graphics graphics = Graphics.FromImage(bitmap);
                     graphics.Clear(System.Drawing.Color.White);
-                    var x = (width - 150) / 2;
-                    var y = (height - 150) / 2;
                     graphics.DrawImage(SourceImage, 0, 0, 177, 177);
                     SourceImage.Dispose();
                     graphics.Dispose();
